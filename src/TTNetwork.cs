@@ -1,0 +1,186 @@
+using System.Net;
+using System;
+using UnityEngine;
+
+public class TTNetwork : TTSingleton<TTNetwork>
+{
+    private NetworkManager networkManger;
+    private readonly int sendHeadLength = 10;
+    private readonly int headLength = 6;
+    public TTNetwork()
+    {
+        
+    }
+
+    protected override void Init()
+    {
+        DontDestroyOnLoad(this.gameObject);
+        Loom.Instance.Use();
+        Messenger.AddListener("NETWORK_INNER_DISCONNECT", () =>
+        {
+            Messenger.Broadcast("NETWORK_DISCONNECT");
+        });
+        initNetwork();
+    }
+
+    void initNetwork()
+    {
+        networkManger = new NetworkManager();
+        networkManger.OnReceiveMsgCallBack += ProcessReceivedMessage;
+        networkManger.OnConnectCallBack += OnConnect;
+        networkManger.OnDisConnectCallBack += OnDisConnect;
+    }
+
+    void Update()
+    {
+        if(networkManger != null)
+        {
+            networkManger.Update();
+        }
+    }
+
+    protected override void OnDestroy()
+    {
+        if (networkManger != null)
+        {
+            networkManger.Destroy();
+        }
+        base.OnDestroy();
+        Close();
+    }
+
+    void OnDisConnect(byte[] bytes)
+    {
+        Loom.In(delegate
+        {
+            Messenger.Broadcast("NETWORK_INNER_DISCONNECT");
+        });
+    }
+
+    void OnConnect(byte[] bytes)
+    {
+    }
+
+    public void Connect(string ip, int port, Action<int> result)
+    {
+        if(networkManger == null)
+        {
+            initNetwork();
+        }
+        Debug.Log("TTNetwork Connect");
+        networkManger.Close();
+        networkManger.SendConnect(ip, port, NetPackageType.BaseHead, (int code) => {
+            Loom.In(delegate { if (result != null) result(code); });
+        });
+
+    }
+
+    public void Close()
+    {
+        Debug.Log("TTNetwork Close");
+        if (networkManger != null)
+        {
+            networkManger.Close();
+            networkManger = null;
+        }
+    }
+        
+    public bool isConnect
+    {
+        get
+        {
+            if (networkManger == null) return false;
+            return networkManger.isConnect;
+        }
+    }
+    public bool isConnecting
+    {
+        get
+        {
+            if (networkManger == null) return false;
+            return networkManger.isConnecting;
+        }
+    }
+
+    public void SendMsg(int id, string msg)
+    {
+        byte[] bytes = null;
+        if (!string.IsNullOrEmpty(msg))
+        {
+            bytes = System.Text.Encoding.UTF8.GetBytes(msg);
+        }
+        SendMsg(id, bytes);
+    }
+    public void SendMsg(int id,byte[] bytes)
+    {
+        byte[] sendBytes = ProcessSendMsg(id, bytes);
+        if(networkManger != null && networkManger.isConnect)
+            networkManger.SendBytesWithoutSize(sendBytes);
+    }
+
+    private byte[] ProcessSendMsg(int id, byte[] bytes)
+    {
+        byte[] datas = null;
+        int len = sendHeadLength;
+        if (bytes != null){
+            len = bytes.Length + sendHeadLength;
+        }
+        datas = new byte[len];
+
+        if (bytes == null)bytes = new byte[]{};
+
+
+        Int16 sumLen = (Int16)(bytes.Length + 8);
+        byte[] req_len = BitConverter.GetBytes(Convert.ToUInt16(sumLen));
+
+        byte[] req_sn = BitConverter.GetBytes(IPAddress.HostToNetworkOrder(len));
+
+        datas[0] = req_len[1];
+        datas[1] = req_len[0];
+
+        req_sn = BitConverter.GetBytes((int)id);
+        datas[2] = req_sn[0];
+        datas[3] = req_sn[1];
+        datas[4] = req_sn[2];
+        datas[5] = req_sn[3];
+
+        string flag = "0";
+        req_sn = BitConverter.GetBytes((int)Convert.ToInt64(flag, 16));
+        datas[6] = req_sn[0];
+        datas[7] = req_sn[1];
+        datas[8] = req_sn[2];
+        datas[9] = req_sn[3];
+
+        for (int i = 0; bytes != null && i < bytes.Length; i++)
+        {
+            datas[sendHeadLength + i] = bytes[i];
+        }
+        return datas;
+    }
+
+    void ProcessReceivedMessage(byte[] bytes)
+    {
+        int msgId = (int)IPAddress.NetworkToHostOrder((int)BitConverter.ToUInt32(bytes, 0));
+        int msgCode = IPAddress.NetworkToHostOrder((short)BitConverter.ToUInt16(bytes, 4));
+        if (msgCode < 0)
+        {
+            byte[] tmp = BitConverter.GetBytes(msgCode);
+            msgCode =BitConverter.ToUInt16(tmp,0);
+        }
+
+        if(msgId == 67174401){
+            return ;
+        }
+        
+        byte[] body = new byte[bytes.Length - headLength];
+        for (int i = 0; i < body.Length;i++ )
+        {
+            body[i] = bytes[i+ headLength];
+        }
+        Loom.In (()=> {
+            TTLuaMain.Instance.BrocastToLua(msgId.ToString(),msgCode,body);
+        });
+
+    }
+
+}
