@@ -15,7 +15,7 @@ public class ExceptionHandler : MonoBehaviour
 
     public bool IsQuitWhenException = true;
 
-    private string url = "http://upload.example/upload.php";
+    public string url = "http://upload.example/upload.php";
     string androidAppID = "YOUR_ANDROID_APP_ID";
     string iosAppID = "YOUR_IOS_APP_ID";
     private void Awake()

@@ -27,7 +27,15 @@ public class TTLanguage
     static bool LoadText(string lan)
     {
         isInit = true;
-        return false;
+        mDictionary.Clear();
+        string text = ConfigLoader.LoadString(lan);
+        if (string.IsNullOrEmpty(text)) return false;
+        foreach (string line in text.Split('\n'))
+        {
+            int i = line.IndexOf('=');
+            if (i > 0) mDictionary[line.Substring(0, i).Trim()] = line.Substring(i + 1).Trim();
+        }
+        return true;
     }
 
     public static void RefreshAllText()

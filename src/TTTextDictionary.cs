@@ -1,0 +1,6 @@
+/// <summary>
+/// Text table type named by TTLoadHelp's unused field.
+/// </summary>
+public class TTTextDictionary
+{
+}
