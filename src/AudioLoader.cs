@@ -32,13 +32,10 @@ public class AudioLoader
             if (o != null)
             {
                 InitPool(o);
-                // TTAudioAutoDisabled is added only to the first instance taken after the pool is
-                // created. Later pool hits return without it being added again.
                 UnityEngine.Object temp = TTPoolManager.GetObjectFrom("Audio", fileName);
 
                 if (temp != null)
                 {
-                    (temp as Transform).gameObject.AddComponent<TTAudioAutoDisabled>();
                     callback.Invoke(temp);
                 }
 
@@ -77,7 +74,6 @@ public class AudioLoader
                 InitPool(o);
                 UnityEngine.Object temp = TTPoolManager.GetObjectFrom("Audio", fn);
 
-                (temp as Transform).gameObject.AddComponent<TTAudioAutoDisabled>();
                 return temp;
             }
         }
@@ -99,7 +95,6 @@ public class AudioLoader
                 InitPool(o);
                 UnityEngine.Object temp = TTPoolManager.GetObjectFrom("Audio", shortName);
 
-                (temp as Transform).gameObject.AddComponent<TTAudioAutoDisabled>();
                 return temp;
             }
         }
@@ -134,7 +129,6 @@ public class AudioLoader
             InitPool(o);
             UnityEngine.Object temp = TTPoolManager.GetObjectFrom("Audio", shortName);
 
-            (temp as Transform).gameObject.AddComponent<TTAudioAutoDisabled>();
             return temp;
         }
 
@@ -148,6 +142,8 @@ public class AudioLoader
         // playOnAwake is off so that pooled objects stay silent until a caller plays them.
         aus.playOnAwake = false;
         aus.clip = clip as AudioClip;
+        // On the pool's prefab, so every instance it makes hides when played out.
+        go.AddComponent<TTAudioAutoDisabled>();
         TTPoolManager.InitPoolPreload("Audio", go.transform, 1, 10);
     }
     #endregion

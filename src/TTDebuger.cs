@@ -10,7 +10,7 @@ namespace TinyTeam.Debuger
     /// </summary>
     public static class TTDebuger
     {
-        /// <summary>Off: Log and LogWarning are dropped; errors always pass.</summary>
+        /// <summary>Off: Log is dropped; warnings and errors always pass.</summary>
         public static bool EnableLog = true;
 
         static readonly Dictionary<string, KeyValuePair<Func<string[], object>, string>> commands =
@@ -33,7 +33,7 @@ namespace TinyTeam.Debuger
 
         public static void LogWarning(object message, string customType = null)
         {
-            if (EnableLog) Debug.LogWarning(Text(message, customType));
+            Debug.LogWarning(Text(message, customType));
         }
 
         public static void LogError(object message, string customType = null)

@@ -284,6 +284,8 @@ public class TTUpgrade : MonoBehaviour {
         if (errorCode != 22 && tryTimes < 3) {
             tryTimes++;
             Thread.Sleep(1000);
+            errorCode = 0;
+            StartCoroutine("IE_Update");
             step2_check_version();
         } else {
             if (errorCode == 21) {
