@@ -1,45 +1,29 @@
-using System.IO;
-using UnityEngine;
-
 /// <summary>
-/// Lua sources and protobuf files, read as ConfigLoader reads configs: in bundle mode from "lua.all" / "pb.all", the
-/// asset named by the text after the last dot ("a.b.c" reads asset "c"), passed through EncryptLua and BOM stripping;
-/// otherwise from files under Application.dataPath. Null when there is none.
+/// Lua sources and protobuf files, read as ConfigLoader reads configs in bundle mode (the only mode TTLoadHelp.LoadFromAB
+/// gives): from "lua.all" / "pb.all", the asset named by the text after the last dot ("a.b.c" reads asset "c"), passed
+/// through EncryptLua and BOM stripping. Null when there is none.
 /// </summary>
 public class LuaLoader
 {
     public static byte[] Load(string fileName)
     {
-        return LoadFrom("lua", "lua.all", fileName, "/Lua/", ".lua");
-    }
-
-    public static byte[] LoadLua(string fileName)
-    {
-        return Load(fileName);
+        return LoadFrom("lua.all", fileName);
     }
 
     public static byte[] LoadPB(string path)
     {
-        return LoadFrom("pb", "pb.all", path, "/PB/", ".pb");
+        return LoadFrom("pb.all", path);
     }
 
     public static byte[] LoadPBParser(string path)
     {
-        return LoadFrom("pb", "pb.all", path, "/PB/", ".lua");
+        return LoadFrom("pb.all", path);
     }
 
-    static byte[] LoadFrom(string key, string abName, string fileName, string folder, string ext)
+    static byte[] LoadFrom(string abName, string fileName)
     {
-        if (TTLoadHelp.LoadFromAB(key))
-        {
-            string asset = fileName.Substring(fileName.LastIndexOf('.') + 1);
-            TextAsset o = TTSingleton<TTLoadBase>.Instance.LoadAsset(abName, asset) as TextAsset;
-            if (o == null)
-                return null;
-            byte[] bytes = TTLoadHelp.EncryptLua(o.bytes);
-            return SLua.LuaState.CleanUTF8Bom(bytes);
-        }
-        string p = Application.dataPath + folder + fileName.Replace('.', '/') + ext;
-        return File.Exists(p) ? File.ReadAllBytes(p) : null;
+        string asset = fileName.Substring(fileName.LastIndexOf('.') + 1);
+        UnityEngine.TextAsset o = TTSingleton<TTLoadBase>.Instance.LoadAsset(abName, asset) as UnityEngine.TextAsset;
+        return o == null ? null : SLua.LuaState.CleanUTF8Bom(TTLoadHelp.EncryptLua(o.bytes));
     }
 }

@@ -21,6 +21,7 @@ public static class Env
     public static string Fresh()
     {
         EngineLoop.Reset();
+        TinyTeam.Debuger.TTDebuger.EnableLog = true; // TTUpgrade turns it off for the rest of a run
         if (!hooked) { Application.logMessageReceived += (msg, stack, type) => { lock (Logs) Logs.Add(type + ": " + msg); }; hooked = true; }
         lock (Logs) Logs.Clear();
         assets.Clear();

@@ -219,12 +219,28 @@ public class LoaderTests
         Assert.False(fx.gameObject.activeSelf);
     }
 
+    // Job 14: an effect whose particles all loop has no length, so it is never hidden.
+    [Fact]
+    public void LoopingEffectStaysShown()
+    {
+        Env.Fresh();
+        Env.Bundle("eff.loop", null, true, Env.Entry("loop.prefab", "TTEffectAutoDisabled\nParticleSystem"));
+        var fx = (Transform)LuaBind.GetEffect("loop");
+        Env.Frames(200);
+        Assert.True(fx.gameObject.activeSelf);
+    }
+
     // Job 15: pooled audio (bundle, background music) hides when played out and is reused; clips from WAV files; GetAudioClips.
     [Fact]
     public void PooledAudioAndClipsFromFiles()
     {
         string p = Env.Fresh() + "/Persistent/";
         Env.Bundle("au.hit", null, true, new System.Collections.Generic.KeyValuePair<string, byte[]>("hit.wav", Wav(500)));
+        Directory.CreateDirectory(p + "audio/bgm");
+        File.WriteAllBytes(p + "audio/bgm/day.ogg", Wav(2000));
+        File.WriteAllBytes(p + "a.wav", Wav(300));
+        Lua("LuaBind.GetAudioClips({R..'/Persistent/a.wav', R..'/Persistent/none.wav'}, function() end)");
+        Assert.True(Env.Logged("ddd4"));  // the clips were combined
         var a = (Transform)LuaBind.GetAudio("sfx.hit");
         var b = (Transform)LuaBind.GetAudio("hit");
         Assert.NotSame(a, b);
@@ -239,19 +255,13 @@ public class LoaderTests
         LuaBind.LoadAudio("hit", o => called = true);
         Assert.False(called);  // from bundles this overload never calls back
 
-        Directory.CreateDirectory(p + "audio/bgm");
-        File.WriteAllBytes(p + "audio/bgm/day.ogg", Wav(2000));
         var bg = (Transform)LuaBind.GetBgMusic("bgm.day");
         Assert.Equal(2000, bg.GetComponent<AudioSource>().clip.samples);
         Assert.NotNull(bg.GetComponent<TTAudioAutoDisabled>());
-
-        File.WriteAllBytes(p + "a.wav", Wav(300));
         var clip = (AudioClip)LuaBind.GetAudioClip("a.wav");
         Assert.Equal(300, clip.samples);
         Assert.Same(clip, LuaBind.GetAudioClip("a.wav"));
         Assert.Equal(2000, ((AudioClip)LuaBind.GetAudioClipByLocalPath(p + "audio/bgm/day.ogg")).samples);
-        Lua("LuaBind.GetAudioClips({R..'/Persistent/a.wav', R..'/Persistent/none.wav'}, function() end)");
-        Assert.True(Env.Logged("ddd4"));
         var both = LuaBind.Combine(new[] { clip, null, clip });
         Assert.Equal(300, both.samples);
         Assert.Equal(2, both.channels);

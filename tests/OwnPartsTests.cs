@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using TinyTeam.Debuger;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -62,9 +61,9 @@ LuaNetwork.Connect('127.0.0.1', " + tcp + @", function(c)
 end)");
             Assert.True(Env.Until(() => G("bad") != null));
             Assert.Equal(0L, Convert.ToInt64(G("state")));
-            Assert.Equal("true", G("connected"));
-            Assert.Equal("7,0,;8,0,hi;", G("log"));
-            Assert.Equal("false", G("after"));
+            Assert.Equal("true", (string)G("connected"));
+            Assert.Equal("7,0,;8,0,hi;", (string)G("log"));
+            Assert.Equal("false", (string)G("after"));
             Assert.NotEqual(0L, Convert.ToInt64(G("bad")));
         }
         finally { server.Stop(); }
@@ -155,20 +154,6 @@ end)");
         TTLanguage.language = "English";
         TTLanguage.RefreshAllText();
         Assert.Equal(new[] { "Bye", "Hello", "nokey" }, new[] { a.text, b.text, c.text });
-    }
-
-    // Job 7: a typed line runs its command with the args; unknown or unregistered names list the table.
-    [Fact]
-    public void DebugerCommandTableRunsTypedLines()
-    {
-        Env.Fresh();
-        TTDebuger.RegisterCommand("add", args => int.Parse(args[0]) + int.Parse(args[1]), "adds two");
-        Assert.Equal(5, TTDebuger.RunCommand("add 2  3"));
-        Assert.True(Env.Logged("add : 5"));
-        Assert.Null(TTDebuger.RunCommand("nope"));
-        Assert.True(Env.Logged("add : adds two"));
-        TTDebuger.UnRegisterCommand("add");
-        Assert.Null(TTDebuger.RunCommand("add 1 1"));
     }
 
     // Jobs 14, 15: a pool hands out free instances up to its limit and reuses a hidden one.

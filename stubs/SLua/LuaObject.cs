@@ -24,13 +24,13 @@ namespace SLua
         static readonly Dictionary<Type, int> typeIds = new Dictionary<Type, int>();
         static readonly List<Type> types = new List<Type>();
 
-        class Group { public string name; public MethodBase[] ms; public bool isStatic, ctor; }
+        class Group { public string name; public MethodInfo[] ms; public bool isStatic; }
         static readonly List<Group> groups = new List<Group>();
         static readonly Dictionary<string, int> groupIds = new Dictionary<string, int>();
 
         internal static readonly Dictionary<string, KeraLua.LuaFunction> raws = new Dictionary<string, KeraLua.LuaFunction> {
             { "get", Index }, { "set", NewIndex }, { "sget", StaticIndex }, { "sset", StaticNewIndex }, { "call", Call },
-            { "gc", Gc }, { "eq", Eq }, { "str", Str }, { "load", Load }, { "log", Log } };
+            { "gc", Gc }, { "eq", Eq }, { "str", Str }, { "load", Load } };
 
         static LuaState S { get { return LuaState.main; } }
 
@@ -101,7 +101,7 @@ namespace SLua
             L.RawSet(isInstance ? top - 1 : top);
         }
 
-        /// <summary>The type table becomes callable (constructor, type table at 1) and the type's instances get the members.</summary>
+        /// <summary>The type table becomes callable through the wrapper's constructor (type table at 1) and the type's instances get the members.</summary>
         public static void createTypeMetatable(IntPtr l, LuaCSFunction con, Type t)
         {
             var L = LuaState.Get(l);
@@ -110,7 +110,7 @@ namespace SLua
             L.PushCopy(top - 3);
             L.PushInteger(tid);
             L.PushCopy(top);
-            if (con != null) PushWrapped(L, con); else PushGroup(L, GroupId(t, ".ctor", false));
+            if (con != null) PushWrapped(L, con); else L.PushNil();
             S.PCall(L, 4, 0);
             S.PushRef(L, S.refNewMt);
             L.PushInteger(tid);
@@ -198,7 +198,6 @@ namespace SLua
                 case LuaType.Table: return new LuaTable(S, Ref(L, idx));
                 case LuaType.Function: return new LuaFunction(S, Ref(L, idx));
                 case LuaType.UserData: return ToUserObject(L, idx);
-                case LuaType.LightUserData: return L.ToUserData(idx);
             }
             return null;
         }
@@ -306,14 +305,6 @@ namespace SLua
             if (!S.PCall(L, 1, 1)) L.PushNil();
         }
 
-        static void PushGroup(KeraLua.Lua L, int gid)
-        {
-            if (gid < 0) { L.PushNil(); return; }
-            S.PushRef(L, S.refGroup);
-            L.PushInteger(gid);
-            if (!S.PCall(L, 1, 1)) L.PushNil();
-        }
-
         static bool Hidden(MemberInfo m) { return m.IsDefined(typeof(DoNotToLuaAttribute), true); }
 
         static int GroupId(Type t, string name, bool isStatic)
@@ -321,12 +312,11 @@ namespace SLua
             string key = t.AssemblyQualifiedName + "|" + name + "|" + isStatic;
             int id;
             if (groupIds.TryGetValue(key, out id)) return id;
-            MethodBase[] ms = name == ".ctor" ? t.GetConstructors()
-                : t.GetMethods(BindingFlags.Public | (isStatic ? BindingFlags.Static : BindingFlags.Instance))
+            MethodInfo[] ms = t.GetMethods(BindingFlags.Public | (isStatic ? BindingFlags.Static : BindingFlags.Instance))
                     .Where(m => m.Name == name && !m.ContainsGenericParameters && !Hidden(m) && !m.IsDefined(typeof(StaticExportAttribute), false))
                     .ToArray();
             id = -1;
-            if (ms.Length > 0) { id = groups.Count; groups.Add(new Group { name = name, ms = ms, isStatic = isStatic, ctor = name == ".ctor" }); }
+            if (ms.Length > 0) { id = groups.Count; groups.Add(new Group { name = name, ms = ms, isStatic = isStatic }); }
             groupIds[key] = id;
             return id;
         }
@@ -411,7 +401,7 @@ namespace SLua
             catch (Exception e) { return error(l, e); }
         }
 
-        /// <summary>(group id, [type table | self], args...): the overload whose parameters fit the arguments best.</summary>
+        /// <summary>(group id, [self], args...): the overload whose parameters fit the arguments best.</summary>
         static int Call(IntPtr l)
         {
             var L = LuaState.Get(l);
@@ -419,13 +409,13 @@ namespace SLua
             {
                 var g = groups[(int)L.ToInteger(1)];
                 object self = null;
-                if (!g.isStatic && !g.ctor)
+                if (!g.isStatic)
                 {
                     self = ToUserObject(L, 2);
                     if (self == null) throw new Exception(g.name + ": call it with ':' on a C# object");
                 }
                 int first = g.isStatic ? 2 : 3, n = L.GetTop() - first + 1;
-                MethodBase best = null;
+                MethodInfo best = null;
                 int bestScore = 0;
                 foreach (var m in g.ms)
                 {
@@ -434,9 +424,9 @@ namespace SLua
                 }
                 if (best == null) throw new Exception(string.Format("{0}: no overload takes these {1} arguments", g.name, n));
                 object[] args = Args(L, best.GetParameters(), first, n);
-                object ret = best is ConstructorInfo ? ((ConstructorInfo)best).Invoke(args) : best.Invoke(self, args);
+                object ret = best.Invoke(self, args);
                 L.PushBoolean(true);
-                if (best is MethodInfo && ((MethodInfo)best).ReturnType == typeof(void)) return 1;
+                if (best.ReturnType == typeof(void)) return 1;
                 pushValue(L, ret);
                 return 2;
             }
@@ -509,13 +499,6 @@ namespace SLua
                 return 2;
             }
             catch (Exception e) { return error(l, e); }
-        }
-
-        /// <summary>Lua's print goes to Debug.Log.</summary>
-        static int Log(IntPtr l)
-        {
-            try { UnityEngine.Debug.Log(LuaState.Get(l).ToString(1, false)); } catch (Exception) { }
-            return 0;
         }
 
         /// <summary>The `require` searcher's source: (name) -> true, bytes or nil.</summary>

@@ -11,7 +11,7 @@ using System.Threading;
 /// <summary>
 /// HTTP: GET serves the folder's files (404 when missing); POST stores the form's urlencoded fields
 /// (a file per field name holding its value) and multipart files (by file name) in the folder and
-/// answers with the stored names, one a line.
+/// answers with the stored names, one a line; a name repeated in one post is numbered (a.dat, a.1.dat).
 /// TCP: frames of a 2-byte big-endian length, then id (4 bytes, little-endian as the client writes it),
 /// flag (4 bytes), body; each is answered with a frame of id (4 bytes big-endian), code 0 (2 bytes)
 /// and the same body.
@@ -133,6 +133,8 @@ public class Server
     {
         name = Path.GetFileName(name);
         if (name.Length == 0) return;
+        string stem = Path.GetFileNameWithoutExtension(name), ext = Path.GetExtension(name);
+        for (int i = 1; names.Contains(name); i++) name = stem + "." + i + ext;
         File.WriteAllBytes(Path.Combine(folder, name), data);
         names.Add(name);
     }

@@ -31,7 +31,6 @@ namespace UnityEngine
         HttpWebRequest request;
         AssetBundle bundle;
         public string url { get; }
-        public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
         public WWW(string url) : this(url, null, null) { }
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
         public WWW(string url, byte[] postData) : this(url, postData, new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }) { }
@@ -69,7 +68,6 @@ namespace UnityEngine
                 using (response)
                 using (var s = response.GetResponseStream())
                 {
-                    foreach (string k in response.Headers.AllKeys) responseHeaders[k.ToUpperInvariant()] = response.Headers[k];
                     var ms = new MemoryStream();
                     var buf = new byte[16384];
                     for (int n; (n = s.Read(buf, 0, buf.Length)) > 0;)
@@ -101,9 +99,7 @@ namespace UnityEngine
         }
         string FileName => Path.GetFileName(url.Split('?')[0]);
         public AssetBundle assetBundle => bundle ?? (done && data != null ? bundle = AssetBundle.Open(FileName, data) : null);
-        public AudioClip GetAudioClip(bool threeD = false) => GetAudioClip(threeD, false);
         public AudioClip GetAudioClip(bool threeD, bool stream) => AudioClip.FromFile(Path.GetFileNameWithoutExtension(FileName), bytes);
-        public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
         public void Dispose() { if (!done) request?.Abort(); }
     }
 
@@ -111,7 +107,6 @@ namespace UnityEngine
     {
         readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
         public Dictionary<string, string> headers => new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
         public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => WebUtility.UrlEncode(f.Key) + "=" + WebUtility.UrlEncode(f.Value))));
     }
@@ -129,7 +124,6 @@ namespace UnityEngine
             if (!File.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
             return Open(Path.GetFileName(path), File.ReadAllBytes(path));
         }
-        public static AssetBundle LoadFromMemory(byte[] binary) => Open("memory", binary);
 
         internal static AssetBundle Open(string name, byte[] data)
         {
@@ -162,22 +156,15 @@ namespace UnityEngine
 
         string Entry(string assetName) => entries.Keys.FirstOrDefault(k => string.Equals(k, assetName, StringComparison.OrdinalIgnoreCase))
             ?? entries.Keys.FirstOrDefault(k => string.Equals(Path.GetFileNameWithoutExtension(k), assetName, StringComparison.OrdinalIgnoreCase));
-        public bool Contains(string assetName) => Entry(assetName) != null;
-        public string[] GetAllAssetNames() => entries.Keys.Where(k => !k.EndsWith(".unity", StringComparison.OrdinalIgnoreCase)).ToArray();
-        public string[] GetAllScenePaths() => entries.Keys.Where(k => k.EndsWith(".unity", StringComparison.OrdinalIgnoreCase)).ToArray();
-        internal static bool HasScene(string scene) => loaded.Any(b => b.GetAllScenePaths().Any(p => string.Equals(Path.GetFileNameWithoutExtension(p), scene, StringComparison.OrdinalIgnoreCase)));
+        internal static bool HasScene(string scene) => loaded.Any(b => b.entries.Keys.Any(k => string.Equals(k, scene + ".unity", StringComparison.OrdinalIgnoreCase)));
 
-        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
-        public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
-        public Object LoadAsset(string name, Type type)
+        public Object LoadAsset(string name)
         {
             string key = Entry(name);
             if (key == null || key.EndsWith(".unity", StringComparison.OrdinalIgnoreCase)) return null;
             if (!assets.TryGetValue(key, out Object asset) || asset == null) assets[key] = asset = Make(key, entries[key]);
-            if (asset is Sprite sp && type == typeof(Texture2D)) return sp.texture;
-            return type.IsInstanceOfType(asset) ? asset : null;
+            return asset;
         }
-        public Object[] LoadAllAssets() => GetAllAssetNames().Select(LoadAsset).ToArray();
 
         static Object Make(string key, byte[] data)
         {
@@ -198,9 +185,7 @@ namespace UnityEngine
                 case ".jpeg":
                     var tex = new Texture2D(2, 2) { name = name };
                     tex.LoadImage(data);
-                    var sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
-                    sprite.name = name;
-                    return sprite;
+                    return new Sprite { texture = tex, name = name };
                 case ".wav":
                     return AudioClip.FromFile(name, data);
                 default:
@@ -229,21 +214,18 @@ namespace UnityEngine
             destroyed = true;
         }
         public static void UnloadAllAssetBundles(bool unloadAllObjects) { foreach (var b in loaded.ToArray()) b.Unload(unloadAllObjects); }
-        public static AssetBundle[] GetAllLoadedAssetBundles() => loaded.ToArray();
     }
 
     public class TextAsset : Object
     {
         readonly byte[] data;
-        public TextAsset() : this(new byte[0]) { }
-        public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text)) { }
         internal TextAsset(byte[] data) { this.data = data; }
         public byte[] bytes => (byte[])data.Clone();
         public string text => Encoding.UTF8.GetString(data);
         public override string ToString() => text;
     }
 
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, DXT1 = 10, DXT5 = 12, PVRTC_RGB4 = 32, ETC_RGB4 = 34 }
+    public enum TextureFormat { RGBA32 = 4, PVRTC_RGB4 = 32, ETC_RGB4 = 34 }
 
     public class Texture : Object
     {
@@ -272,18 +254,11 @@ namespace UnityEngine
             catch (Exception) { width = height = 8; return false; }
         }
         public void Compress(bool highQuality) { }
-        public void Apply() { }
     }
 
     public sealed class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
-        public Vector4 border { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100)
-            => new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture?.name };
+        public Texture2D texture { get; internal set; }
     }
 
     /// <summary>Kept as JSON in PlayerPrefs.json under Application.persistentDataPath.</summary>
@@ -311,14 +286,7 @@ namespace UnityEngine
             File.WriteAllText(FilePath, JsonConvert.SerializeObject(Prefs, Formatting.Indented));
         }
         public static void SetString(string key, string value) => Set(key, value);
-        public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static string GetString(string key, string defaultValue = "") => Prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
-        public static int GetInt(string key, int defaultValue = 0) => Prefs.TryGetValue(key, out object v) && (v is long || v is int) ? Convert.ToInt32(v) : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => Prefs.TryGetValue(key, out object v) && (v is double || v is float || v is long) ? Convert.ToSingle(v) : defaultValue;
-        public static bool HasKey(string key) => Prefs.ContainsKey(key);
-        public static void DeleteKey(string key) { Prefs.Remove(key); Save(); }
-        public static void DeleteAll() { Prefs.Clear(); Save(); }
     }
 
     /// <summary>Public and [SerializeField] fields, as Unity's serializer sees them, through Newtonsoft.Json.</summary>
@@ -345,7 +313,6 @@ namespace UnityEngine
         {
             ContractResolver = new FieldResolver(), ObjectCreationHandling = ObjectCreationHandling.Replace, ReferenceLoopHandling = ReferenceLoopHandling.Ignore
         };
-        public static string ToJson(object obj) => ToJson(obj, false);
         public static string ToJson(object obj, bool prettyPrint)
         {
             if (obj == null) return "";
@@ -354,8 +321,6 @@ namespace UnityEngine
                 JsonSerializer.Create(settings).Serialize(w, obj);
             return sw.ToString();
         }
-        public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, settings);
-        public static object FromJson(string json, Type type) => JsonConvert.DeserializeObject(json, type, settings);
         public static void FromJsonOverwrite(string json, object objectToOverwrite) => JsonConvert.PopulateObject(json, objectToOverwrite, settings);
     }
 }
@@ -365,7 +330,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool isLoaded => name != null;
     }
 
     /// <summary>Scenes are built by the host (RegisterScene) or are empty scenes named in a loaded bundle. Loads happen at the start of the next frame.</summary>

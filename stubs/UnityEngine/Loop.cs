@@ -31,7 +31,7 @@ namespace UnityEngine
                 if (!b.started && b.awoken && !b.destroyed && b.isActiveAndEnabled)
                 {
                     b.started = true;
-                    if (Call(b, "Start") is IEnumerator e && b is MonoBehaviour m) StartCoroutine(m, e, "Start");
+                    if (Call(b, "Start") is IEnumerator e && b is MonoBehaviour m) StartCoroutine(m, e);
                 }
             for (fixedLeft += Time.deltaTime; fixedLeft >= Time.fixedDeltaTime - 1e-5f; fixedLeft -= Time.fixedDeltaTime)
             {
@@ -40,10 +40,9 @@ namespace UnityEngine
                 Time.inFixed = false;
             }
             Broadcast("Update");
-            StepCoroutines(false);
+            StepCoroutines();
             Broadcast("LateUpdate");
             Broadcast("OnGUI");
-            StepCoroutines(true);
             for (int i; (i = pendingDestroy.FindIndex(p => p.Value <= Time.time + 1e-4f)) >= 0;)
             {
                 Object o = pendingDestroy[i].Key;
@@ -104,10 +103,10 @@ namespace UnityEngine
             return m == null ? null : Invoke(m, c, null);
         }
 
-        internal static void Send(GameObject g, string name, object arg, SendMessageOptions options, bool broadcast)
+        internal static void Send(GameObject g, string name, object arg, SendMessageOptions options)
         {
             bool any = false;
-            foreach (GameObject x in broadcast ? g.Tree(false).ToList() : g.activeInHierarchy ? new List<GameObject> { g } : new List<GameObject>())
+            foreach (GameObject x in g.Tree(false).ToList())
                 foreach (var c in x.components.OfType<MonoBehaviour>().ToArray())
                 {
                     var m = FindMethod(c.GetType(), name, arg != null);
@@ -134,8 +133,7 @@ namespace UnityEngine
                 return rt;
             }
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type x in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (x != null && g.GetComponent(x) == null) AddComponent(g, x);
+                if (g.GetComponent(r.m_Type0) == null) AddComponent(g, r.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = g;
             g.components.Add(c);
@@ -208,7 +206,7 @@ namespace UnityEngine
         }
 
         // ---- coroutines ----
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
             if (!owner.gameObject.activeInHierarchy)
@@ -216,7 +214,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = owner, routine = routine, methodName = name };
+            var co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             Advance(co);
             if (!co.done) coroutines.Add(co);
@@ -241,24 +239,19 @@ namespace UnityEngine
                 if (!more) { co.stack.Pop(); continue; }
                 object cur = top.Current;
                 if (cur is IEnumerator nested) { co.stack.Push(nested); continue; }
-                if (cur is WaitForSeconds s) co.until = Time.time + s.seconds;
                 co.wait = cur;
                 return;
             }
             co.done = true;
         }
 
-        static void StepCoroutines(bool endOfFrame)
+        static void StepCoroutines()
         {
             foreach (var co in coroutines.ToArray())
             {
                 if (co.done) continue;
                 if (co.owner == null || !co.owner.gameObject.activeInHierarchy) { co.done = true; continue; }
-                object w = co.wait;
-                if ((w is WaitForEndOfFrame) != endOfFrame || (!endOfFrame && co.frame == Time.frameCount)) continue;
-                if (w is WaitForSeconds && Time.time + 1e-4f < co.until) continue;
-                if (w is AsyncOperation a && !a.isDone) continue;
-                if (w is Coroutine c && !c.done) continue;
+                if (co.frame == Time.frameCount || co.wait is AsyncOperation a && !a.isDone) continue;
                 co.wait = null;
                 Advance(co);
             }
@@ -272,17 +265,10 @@ namespace UnityEngine
             public int GetHashCode(object o) => RuntimeHelpers.GetHashCode(o);
         }
 
-        internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? position, Quaternion? rotation)
+        internal static Object Clone(Object original, Transform parent)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
-            if (src == null)
-            {
-                var copy = (Object)MemberwiseCloneOf(original);
-                copy.id = new Object().id;
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
             var map = new Dictionary<object, object>(new RefComparer());
             GameObject root = CloneObject(src, map);
             foreach (var pair in map.ToArray())
@@ -290,8 +276,7 @@ namespace UnityEngine
             root.name = src.name + "(Clone)";
             root.active = false;
             if (parent != null) root.transform.SetParent(parent, false);
-            if (position.HasValue) { root.transform.position = position.Value; root.transform.rotation = rotation.Value; }
-            else if (parent == null || worldStays) { root.transform.position = src.transform.position; root.transform.rotation = src.transform.rotation; }
+            else { root.transform.position = src.transform.position; root.transform.rotation = src.transform.rotation; }
             root.active = src.active;
             if (root.activeInHierarchy) Activation(root, true);
             return (Object)map[original];
@@ -359,13 +344,6 @@ namespace UnityEngine
     }
 
     public class YieldInstruction { }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -373,26 +351,11 @@ namespace UnityEngine
         public bool MoveNext() => keepWaiting;
         public virtual void Reset() { }
     }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator routine;
-        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
-        internal float until;
         internal int frame;
         internal bool done;
     }
@@ -405,29 +368,20 @@ namespace UnityEngine
         static readonly Stopwatch clock = Stopwatch.StartNew();
         public static float time => (float)now;
         public static float deltaTime => inFixed ? fixedDeltaTime : delta;
-        public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get; set; } = 1;
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
-        internal static void Step(float d) { unscaledDeltaTime = d; delta = d * timeScale; now += delta; frameCount++; }
-        internal static void Reset() { now = 0; delta = unscaledDeltaTime = 0; frameCount = 0; timeScale = 1; }
+        internal static void Step(float d) { delta = d; now += delta; frameCount++; }
+        internal static void Reset() { now = 0; delta = 0; frameCount = 0; }
     }
 
     public static class Debug
     {
         static readonly object gate = new object();
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
         public static void LogWarning(object message) => Write(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogException(Exception exception) => Emit(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
-        public static void LogException(Exception exception, Object context) => LogException(exception);
         static void Write(LogType type, object message) => Emit(type, message == null ? "Null" : message.ToString(), new StackTrace(2, false).ToString());
 
         static void Emit(LogType type, string condition, string stackTrace)
@@ -453,27 +407,15 @@ namespace UnityEngine
         public static string dataPath { get; set; } = System.IO.Path.Combine(Environment.CurrentDirectory, "Data");
         public static string persistentDataPath { get; set; } = System.IO.Path.Combine(Environment.CurrentDirectory, "persistent");
         public static string streamingAssetsPath { get; set; } = System.IO.Path.Combine(Environment.CurrentDirectory, "Data", "StreamingAssets");
-        public static string temporaryCachePath { get; set; } = System.IO.Path.GetTempPath();
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
         public static string version { get; set; } = "1.0";
         public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static bool quitRequested { get; internal set; }
         public static void Quit() { Debug.Log("Application.Quit"); quitRequested = true; }
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL " + url);
     }
 
-    public enum KeyCode
-    {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Delete = 127,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow, F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        Menu = 319, Mouse0 = 323, Mouse1, Mouse2
-    }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     public static class Input
     {
@@ -496,7 +438,6 @@ namespace UnityEngine
     {
         internal static readonly List<string> pressed = new List<string>();
         public static void Press(string label) => pressed.Add(label);
-        public static bool Button(string text, params GUILayoutOption[] options) => pressed.Remove(text);
+        public static bool Button(string text) => pressed.Remove(text);
     }
-    public sealed class GUILayoutOption { }
 }

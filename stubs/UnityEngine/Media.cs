@@ -76,13 +76,9 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public bool playOnAwake { get; set; } = true;
         public bool loop { get; set; }
-        public float volume { get; set; } = 1;
-        public bool mute { get; set; }
-        public float time => playing ? Time.time - startTime : 0;
         public bool isPlaying => playing && clip != null && enabled && gameObject.activeInHierarchy && (loop || Time.time - startTime < clip.length);
         public void Play() { startTime = Time.time; playing = true; }
         public void Stop() => playing = false;
-        public void PlayOneShot(AudioClip clip) { }
         void OnEnable() { if (playOnAwake && clip != null) Play(); }
         void OnDisable() => Stop();
     }
@@ -93,7 +89,6 @@ namespace UnityEngine
         static AudioClip clip;
         static bool looping, recording;
         static float started;
-        public static string[] devices => new[] { "Microphone" };
         public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
         {
             clip = AudioClip.Create("Microphone", lengthSec * frequency, 1, frequency, false);
@@ -110,17 +105,14 @@ namespace UnityEngine
             int pos = (int)((Time.time - started) * clip.frequency);
             return looping ? pos % Math.Max(1, clip.samples) : Math.Min(pos, clip.samples);
         }
-        public static void GetDeviceCaps(string deviceName, out int minFreq, out int maxFreq) { minFreq = 0; maxFreq = 0; }
     }
 
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
     }
 
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
 
     public sealed class ParticleSystem : Component
     {
@@ -135,10 +127,6 @@ namespace UnityEngine
         bool loop = true;
         float duration = 5, startDelay;
         public MainModule main => new MainModule(this);
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
-        public void Clear() { }
     }
 
     public class AnimationClip : Object
@@ -155,7 +143,6 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public float speed { get; set; } = 1;
     }
 
     public class Collider2D : Behaviour
@@ -200,18 +187,8 @@ namespace UnityEngine
     /// <summary>Screen and world points map one to one.</summary>
     public class Camera : Behaviour
     {
-        public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5;
-        public float depth { get; set; }
         public Vector3 ScreenToWorldPoint(Vector3 position) => position;
         public Vector3 WorldToScreenPoint(Vector3 position) => position;
-    }
-
-    public static class Screen
-    {
-        public static int width { get; set; } = 1280;
-        public static int height { get; set; } = 720;
     }
 
     /// <summary>Device stand-in: each call is logged and answers the type's default (an empty array for arrays, a stand-in object for Java objects).</summary>
@@ -230,10 +207,7 @@ namespace UnityEngine
         public T Call<T>(string methodName, params object[] args) { Log(methodName, args); return Default<T>(); }
         public void CallStatic(string methodName, params object[] args) => Log(methodName, args);
         public T CallStatic<T>(string methodName, params object[] args) { Log(methodName, args); return Default<T>(); }
-        public T Get<T>(string fieldName) { Log(fieldName, null); return Default<T>(); }
         public T GetStatic<T>(string fieldName) { Log(fieldName, null); return Default<T>(); }
-        public void Set<T>(string fieldName, T value) => Log(fieldName, new object[] { value });
-        public void SetStatic<T>(string fieldName, T value) => Log(fieldName, new object[] { value });
         public void Dispose() { }
     }
 

@@ -10,8 +10,6 @@ namespace UnityEngine.UI
     public struct SpriteState
     {
         public Sprite highlightedSprite { get; set; }
-        public Sprite pressedSprite { get; set; }
-        public Sprite disabledSprite { get; set; }
     }
 
     public class Selectable : UIBehaviour
@@ -19,50 +17,24 @@ namespace UnityEngine.UI
         [SerializeField] Graphic m_TargetGraphic;
         [SerializeField] SpriteState m_SpriteState;
 
-        public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
-        public SpriteState spriteState { get { return m_SpriteState; } set { m_SpriteState = value; } }
+        public Image image { get { return m_TargetGraphic as Image; } }
+        public SpriteState spriteState { get { return m_SpriteState; } }
 
         protected override void Awake() { if (m_TargetGraphic == null) m_TargetGraphic = GetComponent<Graphic>(); }
     }
 
-    public class Button : Selectable, IPointerClickHandler
-    {
-        public class ButtonClickedEvent : UnityEvent { }
-        [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-        public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+    public class Button : Selectable { }
 
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button == PointerEventData.InputButton.Left && IsActive()) m_OnClick.Invoke();
-        }
-    }
-
-    public class Toggle : Selectable, IPointerClickHandler
+    public class Toggle : Selectable
     {
-        public class ToggleEvent : UnityEvent<bool> { }
         [SerializeField] bool m_IsOn;
-        public ToggleEvent onValueChanged = new ToggleEvent();
-
-        public bool isOn { get { return m_IsOn; } set { if (m_IsOn != value) { m_IsOn = value; onValueChanged.Invoke(value); } } }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button == PointerEventData.InputButton.Left && IsActive()) isOn = !isOn;
-        }
+        public bool isOn { get { return m_IsOn; } set { m_IsOn = value; } }
     }
 
     public class Slider : Selectable
     {
-        public class SliderEvent : UnityEvent<float> { }
         [SerializeField] float m_Value;
-        [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
-
-        public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public virtual float value
-        {
-            get { return m_Value; }
-            set { float v = Mathf.Clamp01(value); if (m_Value != v) { m_Value = v; m_OnValueChanged.Invoke(v); } }
-        }
+        public virtual float value { get { return m_Value; } set { m_Value = Mathf.Clamp01(value); } }
     }
 
     public class Dropdown : Selectable
@@ -90,21 +62,19 @@ namespace UnityEngine.UI
         public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; } }
     }
 
-    // A drag moves the content by the pointer's delta along the enabled axes (no elasticity, no inertia).
+    // The view is the scroll rect's own rect. A drag moves the content by the pointer's delta, x always, y when vertical (no elasticity, no inertia).
     // onValueChanged fires with normalizedPosition when the content has moved: during a drag and at LateUpdate.
     [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         public class ScrollRectEvent : UnityEvent<Vector2> { }
-        [SerializeField] RectTransform m_Content, m_Viewport;
-        [SerializeField] bool m_Horizontal = true, m_Vertical = true;
+        [SerializeField] RectTransform m_Content;
+        [SerializeField] bool m_Vertical = true;
         [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
         bool m_Dragging, m_HasPrev;
         Vector2 m_PrevPosition;
 
         public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-        public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-        public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
         public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
         public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
@@ -114,12 +84,10 @@ namespace UnityEngine.UI
             set { SetNormalizedPosition(value.x, 0); SetNormalizedPosition(value.y, 1); }
         }
 
-        RectTransform viewRect { get { return m_Viewport != null ? m_Viewport : (RectTransform)transform; } }
-
         // Along one axis: the view's min and size, the content's min (in the view's space: its parent) and size.
         void Bounds(int axis, out float viewMin, out float viewSize, out float contentMin, out float contentSize)
         {
-            Rect v = viewRect.rect, c = m_Content.rect;
+            Rect v = ((RectTransform)transform).rect, c = m_Content.rect;
             Vector2 p = m_Content.anchoredPosition;
             viewMin = axis == 0 ? v.xMin : v.yMin; viewSize = axis == 0 ? v.width : v.height;
             contentMin = axis == 0 ? p.x + c.xMin : p.y + c.yMin; contentSize = axis == 0 ? c.width : c.height;
@@ -145,7 +113,6 @@ namespace UnityEngine.UI
 
         protected virtual void SetContentAnchoredPosition(Vector2 position)
         {
-            if (!m_Horizontal) position.x = m_Content.anchoredPosition.x;
             if (!m_Vertical) position.y = m_Content.anchoredPosition.y;
             if (position != m_Content.anchoredPosition) m_Content.anchoredPosition = position;
         }

@@ -8,20 +8,9 @@ namespace UnityEngine
     public struct UIVertex
     {
         public Vector3 position;
-        public Color32 color;
-        public Vector4 uv0;
-        public static UIVertex simpleVert = new UIVertex { color = new Color32(255, 255, 255, 255) };
     }
 
-    public sealed class Canvas : Behaviour
-    {
-        // Rebuilds every dirty graphic now instead of at its next LateUpdate.
-        public static void ForceUpdateCanvases()
-        {
-            foreach (var g in Object.FindObjectsOfType<Graphic>())
-                if (g.m_VertsDirty && g.isActiveAndEnabled) g.UpdateGeometry();
-        }
-    }
+    public sealed class Canvas : Behaviour { }
 
     public sealed class CanvasGroup : Behaviour
     {
@@ -46,28 +35,19 @@ namespace UnityEngine.UI
     public class VertexHelper
     {
         readonly List<UIVertex> m_Verts = new List<UIVertex>();
-        readonly List<int> m_Indices = new List<int>();
         public int currentVertCount { get { return m_Verts.Count; } }
-        public void Clear() { m_Verts.Clear(); m_Indices.Clear(); }
+        public void Clear() { m_Verts.Clear(); }
         public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = m_Verts[i]; }
         public void AddVert(UIVertex v) { m_Verts.Add(v); }
-        public void AddTriangle(int a, int b, int c) { m_Indices.Add(a); m_Indices.Add(b); m_Indices.Add(c); }
-        public void AddUIVertexQuad(UIVertex[] verts)
-        {
-            int start = m_Verts.Count;
-            for (int i = 0; i < 4; i++) AddVert(verts[i]);
-            AddTriangle(start, start + 1, start + 2);
-            AddTriangle(start + 2, start + 3, start);
-        }
     }
 
-    // A dirty graphic rebuilds its mesh through OnPopulateMesh in its LateUpdate, or at once by Canvas.ForceUpdateCanvases.
+    // A dirty graphic rebuilds its mesh through OnPopulateMesh in its LateUpdate.
     [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
         static readonly VertexHelper s_VertexHelper = new VertexHelper();
         [SerializeField] Color m_Color = Color.white;
-        internal bool m_VertsDirty;
+        bool m_VertsDirty;
 
         public virtual Color color { get { return m_Color; } set { if (m_Color != value) { m_Color = value; SetVerticesDirty(); } } }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
@@ -75,32 +55,15 @@ namespace UnityEngine.UI
         public virtual void SetVerticesDirty() { m_VertsDirty = true; }
 
         protected override void OnEnable() { base.OnEnable(); SetVerticesDirty(); }
-        protected virtual void LateUpdate() { if (m_VertsDirty) UpdateGeometry(); }
-
-        internal void UpdateGeometry()
+        protected virtual void LateUpdate()
         {
+            if (!m_VertsDirty) return;
             m_VertsDirty = false;
             s_VertexHelper.Clear();
             OnPopulateMesh(s_VertexHelper);
         }
 
-        // One quad over the rect in the graphic's colour.
-        protected virtual void OnPopulateMesh(VertexHelper vh)
-        {
-            vh.Clear();
-            Rect r = rectTransform.rect;
-            AddQuad(vh, r.xMin, r.yMin, r.xMax, r.yMax);
-        }
-
-        protected void AddQuad(VertexHelper vh, float x0, float y0, float x1, float y1)
-        {
-            var v = new UIVertex[4];
-            Color32 c = color;
-            v[0].position = new Vector3(x0, y1); v[1].position = new Vector3(x1, y1);
-            v[2].position = new Vector3(x1, y0); v[3].position = new Vector3(x0, y0);
-            for (int i = 0; i < 4; i++) v[i].color = c;
-            vh.AddUIVertexQuad(v);
-        }
+        protected virtual void OnPopulateMesh(VertexHelper vh) { vh.Clear(); }
     }
 
     public class Text : Graphic
@@ -113,7 +76,6 @@ namespace UnityEngine.UI
             get { return m_Text; }
             set { value = value ?? ""; if (m_Text != value) { m_Text = value; SetVerticesDirty(); } }
         }
-        public int fontSize { get { return m_FontSize; } set { if (m_FontSize != value) { m_FontSize = value; SetVerticesDirty(); } } }
 
         // Each character is a quad of 4 vertices (top-left, top-right, bottom-right, bottom-left), fontSize wide,
         // on one line from the rect's top left.
@@ -122,7 +84,11 @@ namespace UnityEngine.UI
             toFill.Clear();
             Rect r = rectTransform.rect;
             for (int i = 0; i < m_Text.Length; i++)
-                AddQuad(toFill, r.xMin + i * m_FontSize, r.yMax - m_FontSize, r.xMin + (i + 1) * m_FontSize, r.yMax);
+            {
+                float x0 = r.xMin + i * m_FontSize, x1 = x0 + m_FontSize, y0 = r.yMax - m_FontSize;
+                foreach (var p in new[] { new Vector3(x0, r.yMax), new Vector3(x1, r.yMax), new Vector3(x1, y0), new Vector3(x0, y0) })
+                    toFill.AddVert(new UIVertex { position = p });
+            }
         }
     }
 
