@@ -36,6 +36,15 @@ public static class Env
         return Root;
     }
 
+    public static int FreePort()
+    {
+        var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        l.Start();
+        int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return port;
+    }
+
     public static void Frames(int count, float delta = 0.02f)
     {
         for (int i = 0; i < count; i++) EngineLoop.Tick(delta);

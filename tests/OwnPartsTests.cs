@@ -23,18 +23,9 @@ public class OwnPartsTests
     static object G(string name) => TTLuaMain.Instance.luaState[name];
     static void Call(string fn) => TTLuaMain.Instance.luaState.getFunction(fn).call();
 
-    static int FreePort()
-    {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return port;
-    }
-
     static Server StartServer(out int http, out int tcp)
     {
-        var s = new Server(Env.Root + "/srv", http = FreePort(), tcp = FreePort());
+        var s = new Server(Env.Root + "/srv", http = Env.FreePort(), tcp = Env.FreePort());
         s.Start();
         return s;
     }
@@ -52,7 +43,7 @@ function BrocastToLua(id, code, body)
   log = log .. id .. ',' .. code .. ',' .. body .. ';'
   if id == '8' then
     LuaNetwork.Disconnect(); after = tostring(LuaNetwork.isConnect)
-    LuaNetwork.Connect('127.0.0.1', " + FreePort() + @", function(c) bad = c end)
+    LuaNetwork.Connect('127.0.0.1', " + Env.FreePort() + @", function(c) bad = c end)
   end
 end
 LuaNetwork.Connect('127.0.0.1', " + tcp + @", function(c)

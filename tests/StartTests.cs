@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using UnityEngine;
 using Xunit;
@@ -19,18 +17,9 @@ public class StartTests : IDisposable
         TTUtil.errorIgnoreList.Clear();
     }
 
-    static int FreePort()
-    {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return port;
-    }
-
     string StartServer()
     {
-        server = new Server(Env.Root + "/server", FreePort(), FreePort());
+        server = new Server(Env.Root + "/server", Env.FreePort(), Env.FreePort());
         server.Start();
         return "http://127.0.0.1:" + server.httpPort;
     }
@@ -95,7 +84,7 @@ public class StartTests : IDisposable
     public void UpgradeErrorsShowTipsAndTheirButtonsAct()
     {
         Env.Fresh();
-        Data(Env.Root + "/down/StreamingAssets", "http://127.0.0.1:" + FreePort(), "LuaTTDebugerBind.LogWarning('started')");
+        Data(Env.Root + "/down/StreamingAssets", "http://127.0.0.1:" + Env.FreePort(), "LuaTTDebugerBind.LogWarning('started')");
         Player.Setup(Env.Root + "/down", Env.Root + "/run1", false);
         Env.Frames(1);
         Assert.True(Env.Until(() => Player.upgrade.tip_timeout.activeSelf, 20));

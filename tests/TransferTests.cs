@@ -13,21 +13,12 @@ public class TransferTests
 {
     static Server server;
 
-    static int FreePort()
-    {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return port;
-    }
-
     // A fresh engine and the server stand-in over <root>/srv; returns its URL.
     static string Serve()
     {
         Env.Fresh();
         server?.Stop();
-        server = new Server(Env.Root + "/srv", FreePort(), FreePort());
+        server = new Server(Env.Root + "/srv", Env.FreePort(), Env.FreePort());
         server.Start();
         return "http://127.0.0.1:" + server.httpPort;
     }
@@ -153,7 +144,7 @@ LuaBind.MultiDownload({{U..'/late.bin'}}, {{R..'/m'}}, 1, function(c, t, k, m, d
     [Fact]
     public void HttpGetPostAndYieldCallsAndUnreachableGivesNull()
     {
-        string url = Serve(), dead = "http://127.0.0.1:" + FreePort() + "/g.txt";
+        string url = Serve(), dead = "http://127.0.0.1:" + Env.FreePort() + "/g.txt";
         File.WriteAllText(server.folder + "/g.txt", "got");
         var http = TTHttp.Instance;
         Assert.Equal("got", http.HttpGet(url + "/g.txt"));
