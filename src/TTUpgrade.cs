@@ -153,6 +153,7 @@ public class TTUpgrade : MonoBehaviour {
         //需要更新的列表
         List<TTAssetAB> listUp = new List<TTAssetAB>();
         //旧资源MAP化
+        dicCur.Clear();
         for (int i = 0; i < curList.Count; i++) {
             dicCur.Add(curList[i].ab, curList[i]);
         }

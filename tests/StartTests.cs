@@ -78,8 +78,8 @@ public class StartTests : IDisposable
         Assert.Equal(2, TTUtil.currentVersion);
     }
 
-    // Job 1 errors: server down retries three times then shows tip_timeout; a higher app version shows
-    // tip_upgradeApp; the tips' buttons download, refuse, reconnect and quit.
+    // Job 1 errors: server down or a bundle failing its CRC retries three times then shows tip_timeout; a higher app
+    // version shows tip_upgradeApp; the tips' buttons download, refuse, reconnect and quit.
     [Fact]
     public void UpgradeErrorsShowTipsAndTheirButtonsAct()
     {
@@ -94,6 +94,16 @@ public class StartTests : IDisposable
 
         Env.Fresh();
         string url = StartServer();
+        Data(Env.Root + "/bad/StreamingAssets", url, "LuaTTDebugerBind.LogWarning('started')");
+        VersionOnServer(server.folder, 1.0, 2, url);
+        Data(server.folder + "/test_2", url, "LuaTTDebugerBind.LogWarning('new main')", 2);
+        File.AppendAllText(server.folder + "/test_2/lua.all.ab", "not in the CRC");
+        Player.Setup(Env.Root + "/bad", Env.Root + "/run0", false);
+        Env.Frames(1);
+        Assert.True(Env.Until(() => Player.upgrade.tip_timeout.activeSelf, 20));
+        Assert.Equal(3, Env.Logs.FindAll(l => l.Contains("upgrade get error:31")).Count - 1);
+
+        Env.Fresh();
         Data(Env.Root + "/data/StreamingAssets", url, "LuaTTDebugerBind.LogWarning('started')");
         VersionOnServer(server.folder, 9.0, 1, url);
         Player.Setup(Env.Root + "/data", Env.Root + "/run2", false);
