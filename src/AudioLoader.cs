@@ -13,8 +13,8 @@ public class AudioLoader
         //ab
         if (TTLoadHelp.LoadFromAB("audio"))
         {
-            // When audio comes from bundles, this overload returns at once and never calls
-            // callback.
+            UnityEngine.Object o = Load(fileName);
+            if (o != null) callback.Invoke(o);
             return;
         }
         else

@@ -670,6 +670,7 @@ public class LuaBind  {
         {
             Debug.Log("ddd4");
             var s = Application.persistentDataPath + "/books/78/Chapter_1/sentence/21.mp3";
+            fn.call(ac);
         }
     }
     public static AudioClip Combine(AudioClip[] clips)
@@ -706,9 +707,8 @@ public class LuaBind  {
             return null;
         }
        
-        // Output is fixed at stereo 44100 Hz, so length/2 frames. Mono or other-rate inputs are
-        // joined as raw floats and will play at the wrong speed or pitch.
-        AudioClip result = AudioClip.Create("Combine", length/2, 2, 44100, false);
+        AudioClip first = Array.Find(clips, c => c != null);
+        AudioClip result = AudioClip.Create("Combine", length / first.channels, first.channels, first.frequency, false);
         result.SetData(data, 0);
 
         return result;

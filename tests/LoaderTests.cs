@@ -230,7 +230,8 @@ public class LoaderTests
         Assert.True(fx.gameObject.activeSelf);
     }
 
-    // Job 15: pooled audio (bundle, background music) hides when played out and is reused; clips from WAV files; GetAudioClips.
+    // Job 15: pooled audio (bundle, background music) hides when played out and is reused, also after a scene load; clips
+    // from WAV files; GetAudioClips joins them in their own channels and rate.
     [Fact]
     public void PooledAudioAndClipsFromFiles()
     {
@@ -239,8 +240,9 @@ public class LoaderTests
         Directory.CreateDirectory(p + "audio/bgm");
         File.WriteAllBytes(p + "audio/bgm/day.ogg", Wav(2000));
         File.WriteAllBytes(p + "a.wav", Wav(300));
-        Lua("LuaBind.GetAudioClips({R..'/Persistent/a.wav', R..'/Persistent/none.wav'}, function() end)");
-        Assert.True(Env.Logged("ddd4"));  // the clips were combined
+        var L = Lua("LuaBind.GetAudioClips({R..'/Persistent/a.wav', R..'/Persistent/none.wav', R..'/Persistent/a.wav'}, function(c) joined = c end)");
+        var joined = (AudioClip)L["joined"];
+        Assert.Equal(new[] { 600, 1, 1000 }, new[] { joined.samples, joined.channels, joined.frequency });
         var a = (Transform)LuaBind.GetAudio("sfx.hit");
         var b = (Transform)LuaBind.GetAudio("hit");
         Assert.NotSame(a, b);
@@ -251,9 +253,9 @@ public class LoaderTests
         Assert.False(a.gameObject.activeSelf);
         Assert.False(b.gameObject.activeSelf);
         Assert.Same(a, LuaBind.GetAudio("hit"));
-        bool called = false;
-        LuaBind.LoadAudio("hit", o => called = true);
-        Assert.False(called);  // from bundles this overload never calls back
+        Object got = null;
+        LuaBind.LoadAudio("hit", o => got = o);
+        Assert.Same(b, got);
 
         var bg = (Transform)LuaBind.GetBgMusic("bgm.day");
         Assert.Equal(2000, bg.GetComponent<AudioSource>().clip.samples);
@@ -262,9 +264,10 @@ public class LoaderTests
         Assert.Equal(300, clip.samples);
         Assert.Same(clip, LuaBind.GetAudioClip("a.wav"));
         Assert.Equal(2000, ((AudioClip)LuaBind.GetAudioClipByLocalPath(p + "audio/bgm/day.ogg")).samples);
-        var both = LuaBind.Combine(new[] { clip, null, clip });
-        Assert.Equal(300, both.samples);
-        Assert.Equal(2, both.channels);
+        SceneManager.RegisterScene("empty", () => { });
+        SceneManager.LoadScene("empty");
+        Env.Frames(1);
+        Assert.Equal(500, ((Transform)LuaBind.GetAudio("hit")).GetComponent<AudioSource>().clip.samples);
     }
 
     // Job 16: TTLoadFile's cache and LuaBind's file helpers, from Lua.

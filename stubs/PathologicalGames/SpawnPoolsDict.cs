@@ -6,11 +6,10 @@ namespace PathologicalGames
 {
     public class SpawnPoolsDict : Dictionary<string, SpawnPool>
     {
-        /// <summary>Makes a pool on its own GameObject, kept across scene loads.</summary>
+        /// <summary>Makes a pool on its own GameObject, which belongs to the scene like the objects it holds.</summary>
         public SpawnPool Create(string poolName)
         {
             GameObject go = new GameObject(poolName + "Pool");
-            Object.DontDestroyOnLoad(go);
             SpawnPool pool = go.AddComponent<SpawnPool>();
             pool.poolName = poolName;
             this[poolName] = pool;
