@@ -45,9 +45,11 @@ public class LuaNetwork
 
     public static void StartHeartBeat(int time)
     {
+        TTSingleton<TTNetwork>.Instance.heartBeatTime = time;
     }
 
     public static void StopHeartBeat()
     {
+        TTSingleton<TTNetwork>.Instance.heartBeatTime = 0;
     }
 }

@@ -38,6 +38,7 @@ public class TTLuaMain : TTSingleton<TTLuaMain>
             if (t.IsDefined(typeof(CustomLuaClassAttribute), false)
                 && Type.GetType("Lua_" + t.FullName.Replace('.', '_').Replace('+', '_')) == null)
                 LuaObject.bindType(l, t);
+        Messenger.AddListener("NETWORK_DISCONNECT", () => { if (luaState != null) BrocastToLua("NETWORK_DISCONNECT"); });
     }
 
     /// <summary>Runs a Lua file found by LuaLoader (a.b.c names asset c); returns what the chunk returns.</summary>

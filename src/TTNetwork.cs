@@ -7,6 +7,9 @@ public class TTNetwork : TTSingleton<TTNetwork>
     private NetworkManager networkManger;
     private readonly int sendHeadLength = 10;
     private readonly int headLength = 6;
+    /// <summary>Seconds between heartbeats (id 67174401, no body) while connected; 0 sends none.</summary>
+    public float heartBeatTime;
+    float heartBeatPassed;
     public TTNetwork()
     {
         
@@ -36,6 +39,11 @@ public class TTNetwork : TTSingleton<TTNetwork>
         if(networkManger != null)
         {
             networkManger.Update();
+            if (heartBeatTime > 0 && isConnect && (heartBeatPassed += Time.deltaTime) >= heartBeatTime)
+            {
+                heartBeatPassed = 0;
+                SendMsg(67174401, string.Empty);
+            }
         }
     }
 

@@ -30,30 +30,41 @@ public class OwnPartsTests
         return s;
     }
 
-    // Job 21: connect, requests with and without bytes, answers via BrocastToLua, disconnect, closed port fails.
+    // Job 21: connect, requests with and without bytes, answers via BrocastToLua, heartbeats while started (their answers
+    // kept from Lua), a server close reaches Lua as NETWORK_DISCONNECT, disconnect, closed port fails.
     [Fact]
-    public void LuaNetworkRequestsReachLuaAndClosedPortFails()
+    public void LuaNetworkRequestsHeartbeatsAndDisconnects()
     {
         Env.Fresh();
         Server server = StartServer(out int http, out int tcp);
         try
         {
             RunLua(@"log = ''
-function BrocastToLua(id, code, body)
-  log = log .. id .. ',' .. code .. ',' .. body .. ';'
-  if id == '8' then
-    LuaNetwork.Disconnect(); after = tostring(LuaNetwork.isConnect)
-    LuaNetwork.Connect('127.0.0.1', " + Env.FreePort() + @", function(c) bad = c end)
-  end
-end
+function BrocastToLua(id, code, body) log = log .. id .. ',' .. (code or '') .. ',' .. (body or '') .. ';' end
 LuaNetwork.Connect('127.0.0.1', " + tcp + @", function(c)
   state = c; connected = tostring(LuaNetwork.isConnect)
+  LuaNetwork.StartHeartBeat(1)
   LuaNetwork.Request(7); LuaNetwork.Request(8, 'hi')
-end)");
-            Assert.True(Env.Until(() => G("bad") != null));
+end)
+function stop() LuaNetwork.StopHeartBeat() end
+function bye()
+  LuaNetwork.Disconnect(); after = tostring(LuaNetwork.isConnect)
+  LuaNetwork.Connect('127.0.0.1', " + Env.FreePort() + @", function(c) bad = c end)
+end");
+            Assert.True(Env.Until(() => server.requests >= 4));
+            Env.Until(() => false, 0.2f);
             Assert.Equal(0L, Convert.ToInt64(G("state")));
             Assert.Equal("true", (string)G("connected"));
             Assert.Equal("7,0,;8,0,hi;", (string)G("log"));
+            Call("stop");
+            int sent = server.requests;
+            Env.Until(() => false, 1);
+            Assert.Equal(sent, server.requests);
+
+            server.Stop();
+            Assert.True(Env.Until(() => ((string)G("log")).EndsWith("NETWORK_DISCONNECT,,;")));
+            Call("bye");
+            Assert.True(Env.Until(() => G("bad") != null));
             Assert.Equal("false", (string)G("after"));
             Assert.NotEqual(0L, Convert.ToInt64(G("bad")));
         }

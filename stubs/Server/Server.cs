@@ -14,12 +14,13 @@ using System.Threading;
 /// answers with the stored names, one a line; a name repeated in one post is numbered (a.dat, a.1.dat).
 /// TCP: frames of a 2-byte big-endian length, then id (4 bytes, little-endian as the client writes it),
 /// flag (4 bytes), body; each is answered with a frame of id (4 bytes big-endian), code 0 (2 bytes)
-/// and the same body.
+/// and the same body. requests counts the TCP frames received.
 /// </summary>
 public class Server
 {
     public readonly string folder;
     public readonly int httpPort, tcpPort;
+    public int requests;
     HttpListener http;
     TcpListener tcp;
     readonly List<TcpClient> clients = new List<TcpClient>();
@@ -160,6 +161,7 @@ public class Server
             {
                 byte[] frame = new byte[(head[0] << 8) | head[1]];
                 if (frame.Length < 8 || !ReadFull(stream, frame)) return;
+                Interlocked.Increment(ref requests);
                 int id = BitConverter.ToInt32(frame, 0);
                 int length = 6 + frame.Length - 8;
                 byte[] reply = new byte[2 + length];
