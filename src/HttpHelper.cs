@@ -14,7 +14,7 @@ using UnityEngine;
 public class HttpHelper : TTSingleton<HttpHelper>
 {
     /// <summary>The record server: uploads are posted here, downloads read from url + "/" + path.</summary>
-    public static string url = "http://127.0.0.1:8080";
+    public static string url = "http://127.0.0.1:8000";
 
     /// <summary>Posts the clip as a multipart file; the server's answer goes to TTUtil.currentUploadRecordPath.</summary>
     public void UpLoadRecordClip(string path)
