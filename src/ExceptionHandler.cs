@@ -15,7 +15,7 @@ public class ExceptionHandler : MonoBehaviour
 
     public bool IsQuitWhenException = true;
 
-    public string url = "http://upload.example/upload.php";
+    public string url = "https://upload.example/upload.php";
     string androidAppID = "YOUR_ANDROID_APP_ID";
     string iosAppID = "YOUR_IOS_APP_ID";
     private void Awake()
@@ -28,7 +28,7 @@ public class ExceptionHandler : MonoBehaviour
             Application.logMessageReceived += Handler;
         }
 
-        BuglyAgent.InitWithAppId(androidAppID);
+        BuglyAgent.InitWithAppId(TTUtil.GetApplicationPlatform().Equals("IOS") ? iosAppID : androidAppID);
         BuglyAgent.EnableExceptionHandler();
 
         // Keeps this handler across scene loads, so the log subscription lasts until OnDestroy

@@ -15,6 +15,8 @@ public class Loom : TTSingleton<Loom>
 	private List<DelayedQueueItem> _delayed = new List<DelayedQueueItem>();
 	private List<Action> _actions = new List<Action>();  
 	private static int maxThreads = 8;
+	// Engine time as of the last frame, so worker threads can queue delayed actions without reading Time.
+	private float curTime;
 	public Loom(){}
 	public static void In(Action action)
 	{
@@ -25,7 +27,7 @@ public class Loom : TTSingleton<Loom>
 		if(time != 0)
 		{
 			lock(Instance._delayed) {
-				Instance._delayed.Add(new DelayedQueueItem { time = Time.time + time, action = action});
+				Instance._delayed.Add(new DelayedQueueItem { time = Instance.curTime + time, action = action});
 			}		
 		}
 		else
@@ -59,12 +61,14 @@ public class Loom : TTSingleton<Loom>
 	}
 
 	void Update() {
+		curTime = Time.time;
 		if (_actions.Count > 0) {
 			lock (_actions) {
-				for (int i = 0; i < _actions.Count; i++) {
-					_actions[i]();
-				}     
-				_actions.Clear();
+				while (_actions.Count > 0) {
+					Action action = _actions[0];
+					_actions.RemoveAt(0);
+					action();
+				}
 			}
 		}
 		if (_delayed.Count > 0) {
@@ -72,8 +76,9 @@ public class Loom : TTSingleton<Loom>
 				int i=0;
 				while (i<_delayed.Count) {
 					if (_delayed[i].time <= Time.time) {
-						_delayed[i].action();
+						Action action = _delayed[i].action;
 						_delayed.RemoveAt(i);
+						action();
 					}
 					else {
 						i++;
@@ -86,6 +91,7 @@ public class Loom : TTSingleton<Loom>
 	protected override void Init()
 	{
 		DontDestroyOnLoad(this.gameObject);
+		curTime = Time.time;
 	}
 	public void Use(){} 
 

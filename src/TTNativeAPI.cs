@@ -1,4 +1,5 @@
 #if UNITY_ANDROID
+using System.Collections.Generic;
 using UnityEngine;
 using SLua;
 using TinyTeam.Debuger;
@@ -7,10 +8,13 @@ using TinyTeam.Debuger;
 public class TTNativeAPI : MonoBehaviour
 {
     private static AndroidJavaClass _helper;
+    private static readonly Dictionary<string, AndroidJavaClass> _helpers = new Dictionary<string, AndroidJavaClass>();
     [DoNotToLua]
     public static AndroidJavaClass get_helper(string s)
     {
-       return new AndroidJavaClass("com.draretec.unityhelper." + s);
+       AndroidJavaClass c;
+       if (!_helpers.TryGetValue(s, out c)) _helpers[s] = c = new AndroidJavaClass("com.draretec.unityhelper." + s);
+       return c;
     }
 
     [DoNotToLua]
@@ -76,7 +80,7 @@ public class TTNativeAPI : MonoBehaviour
     {
         if (string.IsNullOrEmpty(scene))
         {
-            helper.Call(method, args);
+            ajo.Call(method, args);
         }
         else
         {
@@ -88,7 +92,7 @@ public class TTNativeAPI : MonoBehaviour
     {
         if (string.IsNullOrEmpty(scene))
         {
-            return helper.Call<string>(method, args);
+            return ajo.Call<string>(method, args);
         }
         return get_helper(scene).Call<string>(method, args);
     }
@@ -97,7 +101,7 @@ public class TTNativeAPI : MonoBehaviour
     {
         if (string.IsNullOrEmpty(scene))
         {
-            return helper.Call<int>(method, args);
+            return ajo.Call<int>(method, args);
         }
         return get_helper(scene).Call<int>(method, args);
     }
@@ -106,7 +110,7 @@ public class TTNativeAPI : MonoBehaviour
     {
         if (string.IsNullOrEmpty(scene))
         {
-            return helper.Call<bool>(method, args);
+            return ajo.Call<bool>(method, args);
         }
         return get_helper(scene).Call<bool>(method, args);
     }

@@ -138,7 +138,7 @@ public class TTNetwork : TTSingleton<TTNetwork>
         if (bytes == null)bytes = new byte[]{};
 
 
-        Int16 sumLen = (Int16)(bytes.Length + 8);
+        UInt16 sumLen = (UInt16)(bytes.Length + 8);
         byte[] req_len = BitConverter.GetBytes(Convert.ToUInt16(sumLen));
 
         byte[] req_sn = BitConverter.GetBytes(IPAddress.HostToNetworkOrder(len));

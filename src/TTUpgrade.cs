@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
@@ -45,6 +47,7 @@ public class TTUpgrade : MonoBehaviour {
             byte[] bytes = TTLoadHelp.GetWWWFile("_assets.bytes");
             File.WriteAllBytes(path + "/_assets.bytes", bytes);
             File.WriteAllBytes(path + "/version.bytes", svrVersionBytes);
+            localVersion = streamVersion;
         }
         curVersion = localVersion;
         
@@ -102,7 +105,7 @@ public class TTUpgrade : MonoBehaviour {
 
         //客户端检测版本更新 app大于客户端现有版本
         print("我的版本:" + Application.version);
-        if (svrVersion.app > double.Parse(Application.version)) {
+        if (svrVersion.app > double.Parse(string.Join(".", Application.version.Split('.').Take(2)), CultureInfo.InvariantCulture)) {
             Debug.Log("need upgrade app");
             TTUtil.currentVersion = curVersion.asset;
             TTUtil.appVersion = curVersion.app;
@@ -304,6 +307,7 @@ public class TTUpgrade : MonoBehaviour {
     public void TipConnect() {
         tip_timeout.SetActive(false);
         tip_upgradeApp.SetActive(false);
+        errorCode = 0;
         Start();
     }
 

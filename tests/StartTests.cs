@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -79,21 +80,31 @@ public class StartTests : IDisposable
     }
 
     // Job 1 errors: server down or a bundle failing its CRC retries three times then shows tip_timeout; a higher app
-    // version shows tip_upgradeApp; the tips' buttons download, refuse, reconnect and quit.
+    // version shows tip_upgradeApp (app version of three parts, comma locale); the tips' buttons download, refuse,
+    // reconnect (with the server back, the update runs) and quit.
     [Fact]
     public void UpgradeErrorsShowTipsAndTheirButtonsAct()
     {
         Env.Fresh();
-        Data(Env.Root + "/down/StreamingAssets", "http://127.0.0.1:" + Env.FreePort(), "LuaTTDebugerBind.LogWarning('started')");
+        int port = Env.FreePort();
+        string url = "http://127.0.0.1:" + port;
+        Data(Env.Root + "/down/StreamingAssets", url, "LuaTTDebugerBind.LogWarning('started')");
         Player.Setup(Env.Root + "/down", Env.Root + "/run1", false);
         Env.Frames(1);
         Assert.True(Env.Until(() => Player.upgrade.tip_timeout.activeSelf, 20));
         Assert.Equal(3, Env.Logs.FindAll(l => l.Contains("upgrade get error:21")).Count - 1);
         Player.upgrade.TipQuit();
         Assert.True(Application.quitRequested);
+        server = new Server(Env.Root + "/server", port, Env.FreePort());
+        server.Start();
+        VersionOnServer(server.folder, 1.0, 2, url);
+        Data(server.folder + "/test_2", url, "LuaTTDebugerBind.LogWarning('new main')", 2);
+        Player.upgrade.TipConnect();
+        Assert.True(Env.Until(() => Env.Logged("new main"), 15));
+        server.Stop();
 
         Env.Fresh();
-        string url = StartServer();
+        url = StartServer();
         Data(Env.Root + "/bad/StreamingAssets", url, "LuaTTDebugerBind.LogWarning('started')");
         VersionOnServer(server.folder, 1.0, 2, url);
         Data(server.folder + "/test_2", url, "LuaTTDebugerBind.LogWarning('new main')", 2);
@@ -106,7 +117,7 @@ public class StartTests : IDisposable
         Env.Fresh();
         Data(Env.Root + "/data/StreamingAssets", url, "LuaTTDebugerBind.LogWarning('started')");
         VersionOnServer(server.folder, 9.0, 1, url);
-        Player.Setup(Env.Root + "/data", Env.Root + "/run2", false);
+        Player.Setup(Env.Root + "/data", Env.Root + "/run2", false, "1.0.2");
         Env.Frames(1);
         Assert.True(Env.Until(() => Player.upgrade.tip_upgradeApp.activeSelf, 10));
         Player.upgrade.DownloadNewApp();
@@ -117,15 +128,18 @@ public class StartTests : IDisposable
 
         string data = Env.Root + "/data";
         Env.Fresh();
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         Player.Setup(data, Env.Root + "/run3", false);
-        Env.Frames(1);
-        Assert.True(Env.Until(() => Player.upgrade.tip_upgradeApp.activeSelf, 10));
+        try { Assert.True(Env.Until(() => Player.upgrade.tip_upgradeApp.activeSelf, 10)); }
+        finally { CultureInfo.CurrentCulture = culture; }
         VersionOnServer(server.folder, 1.0, 1, url);
         Player.upgrade.TipConnect();
         Assert.True(Env.Until(() => Env.Logged("started"), 5));
     }
 
-    // Job 2: TestExceptionHandler's button throws; ExceptionHandler posts it; an ignored message sends nothing.
+    // Job 2: TestExceptionHandler's button throws; ExceptionHandler posts it; an ignored message sends nothing; on iOS
+    // the crash reporter starts with the iOS app id.
     [Fact]
     public void ErrorReportIsPostedUnlessIgnored()
     {
@@ -151,5 +165,9 @@ public class StartTests : IDisposable
         Assert.True(Env.Logged("Exception: NullReferenceException"));
         Env.Until(() => File.Exists(content), 1);
         Assert.False(File.Exists(content));
+
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        new GameObject("iOS").AddComponent<ExceptionHandler>();
+        Assert.True(Env.Logged("BuglyAgent.InitWithAppId(YOUR_IOS_APP_ID)"));
     }
 }

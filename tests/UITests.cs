@@ -318,6 +318,14 @@ link:GetSentenceText(TTUtil.currentSentenceText)", "link", link);
         Loom.RunAsync(() => { worker = Thread.CurrentThread.ManagedThreadId; Loom.In(() => log += Thread.CurrentThread.ManagedThreadId == main); });
         Assert.True(Env.Until(() => log.EndsWith("True")));
         Assert.NotEqual(main, worker);
+        // A worker queues a delayed action; an action that throws runs once and the next one still runs.
+        Loom.RunAsync(() => Loom.In(() => log += " delayed", 0.1f));
+        Assert.True(Env.Until(() => log.EndsWith(" delayed"), 3));
+        Loom.In(() => { throw new InvalidOperationException("boom"); });
+        Loom.In(() => log += " after");
+        Env.Frames(3);
+        Assert.EndsWith(" delayed after", log);
+        Assert.Single(Env.Logs, l => l.Contains("boom"));
 
         var test = new GameObject("test").AddComponent<Test>();
         test.button = new GameObject("b").AddComponent<Image>().gameObject.AddComponent<Button>();
@@ -326,7 +334,8 @@ link:GetSentenceText(TTUtil.currentSentenceText)", "link", link);
     }
 
     // Job 33: on Android Escape shows the toast, a second press within quitTime exits, a press after it toasts again, and
-    // without quitNeedTwo one press exits; the Call*/CallStatic* helpers reach the helper class from Lua;
+    // without quitNeedTwo one press exits; from Lua the CallStatic* helpers reach the helper class, the Call* helpers the
+    // current activity without a scene and the scene's class with one;
     // OnRespUnity3dHelper reaches Lua's BrocastToLua.
     [Fact]
     public void NativeApiBackKeyCallsAndResponses()
@@ -341,9 +350,10 @@ r = tostring(TTNativeAPI.CallString('', 'S')) .. TTNativeAPI.CallInt('', 'I') ..
   .. tostring(TTNativeAPI.CallStaticString('', 'SS')) .. TTNativeAPI.CallStaticInt('Pay', 'SI') .. tostring(TTNativeAPI.CallStaticBool('', 'SB'))");
         Assert.Equal("nil0falsenil0false", G("r"));
         const string h = "[Android] com.draretec.unityhelper.";
-        foreach (string call in new[] { "Unity3dHelper.Open(1)", "Pay.Buy(x, 2)", "Unity3dHelper.S()", "Unity3dHelper.I()", "Pay.B()",
-            "Unity3dHelper.SS()", "Pay.SI()", "Unity3dHelper.SB()" })
+        foreach (string call in new[] { "Pay.Buy(x, 2)", "Pay.B()", "Unity3dHelper.SS()", "Pay.SI()", "Unity3dHelper.SB()" })
             Assert.True(Env.Logged(h + call), call);
+        foreach (string call in new[] { "Open(1)", "S()", "I()" })
+            Assert.True(Env.Logged("[Android] com.unity3d.player.UnityPlayer.currentActivity." + call), call);
 
         Application.platform = RuntimePlatform.Android;
         Func<string, int> count = s => Env.Logs.Count(l => l.Contains(h + "Unity3dHelper." + s));

@@ -366,7 +366,8 @@ namespace UnityEngine
         static float delta;
         internal static bool inFixed;
         static readonly Stopwatch clock = Stopwatch.StartNew();
-        public static float time => (float)now;
+        // As in the engine, game time can be read on the main thread only.
+        public static float time => Thread.CurrentThread == EngineLoop.mainThread ? (float)now : throw new InvalidOperationException("get_time can only be called from the main thread.");
         public static float deltaTime => inFixed ? fixedDeltaTime : delta;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }

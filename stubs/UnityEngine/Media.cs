@@ -197,17 +197,18 @@ namespace UnityEngine
         protected readonly string className;
         public AndroidJavaObject(string className, params object[] args) { this.className = className; Log("new", args); }
         void Log(string method, object[] args) => Debug.Log("[Android] " + className + "." + method + "(" + string.Join(", ", (args ?? new object[0]).Select(a => a?.ToString() ?? "null")) + ")");
-        static T Default<T>()
+        // A returned Java object is named after where it came from, e.g. UnityPlayer.currentActivity.
+        T Default<T>(string member)
         {
             if (typeof(T).IsArray) return (T)(object)Array.CreateInstance(typeof(T).GetElementType(), 0);
-            if (typeof(AndroidJavaObject).IsAssignableFrom(typeof(T))) return (T)(object)new AndroidJavaObject(typeof(T).Name);
+            if (typeof(AndroidJavaObject).IsAssignableFrom(typeof(T))) return (T)(object)new AndroidJavaObject(className + "." + member);
             return default(T);
         }
         public void Call(string methodName, params object[] args) => Log(methodName, args);
-        public T Call<T>(string methodName, params object[] args) { Log(methodName, args); return Default<T>(); }
+        public T Call<T>(string methodName, params object[] args) { Log(methodName, args); return Default<T>(methodName); }
         public void CallStatic(string methodName, params object[] args) => Log(methodName, args);
-        public T CallStatic<T>(string methodName, params object[] args) { Log(methodName, args); return Default<T>(); }
-        public T GetStatic<T>(string fieldName) { Log(fieldName, null); return Default<T>(); }
+        public T CallStatic<T>(string methodName, params object[] args) { Log(methodName, args); return Default<T>(methodName); }
+        public T GetStatic<T>(string fieldName) { Log(fieldName, null); return Default<T>(fieldName); }
         public void Dispose() { }
     }
 
