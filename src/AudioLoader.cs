@@ -19,9 +19,11 @@ public class AudioLoader
         }
         else
         {
-            // This lookup uses fileName as given. The synchronous overloads look up only the last
-            // segment.
-            UnityEngine.Object o = TTPoolManager.GetObjectFrom("Audio", fileName);
+            // As in the synchronous overloads, dots and slashes separate segments and the pool is
+            // keyed by the last one, the clip's name.
+            fileName = fileName.Replace('.', '/');
+            string shortName = fileName.Substring(fileName.LastIndexOf('/') + 1);
+            UnityEngine.Object o = TTPoolManager.GetObjectFrom("Audio", shortName);
             if (o != null)
             {
                 callback.Invoke(o);
@@ -32,7 +34,7 @@ public class AudioLoader
             if (o != null)
             {
                 InitPool(o);
-                UnityEngine.Object temp = TTPoolManager.GetObjectFrom("Audio", fileName);
+                UnityEngine.Object temp = TTPoolManager.GetObjectFrom("Audio", shortName);
 
                 if (temp != null)
                 {

@@ -2,7 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Effects are pooled under "Effect", keyed by fileName as passed, dots included.
+/// Effects are pooled under "Effect", keyed by the loaded prefab's name: from bundles fileName as
+/// passed, dots included; in the editor its last segment.
 /// </summary>
 public class EffectLoader
 {
@@ -45,7 +46,7 @@ public class EffectLoader
                 // The pool is built from the loaded prefab, and callers get a pool instance, never
                 // the prefab itself.
                 TTPoolManager.InitPoolPreload("Effect", (o as GameObject).transform, 1, 10); ;
-                o = TTPoolManager.GetObjectFrom("Effect", fileName);
+                o = TTPoolManager.GetObjectFrom("Effect", o.name);
 
                 if (o != null && callback != null)
                 {
@@ -94,7 +95,7 @@ public class EffectLoader
         if (o != null)
         {
             TTPoolManager.InitPoolPreload("Effect", (o as GameObject).transform, 1, 10);
-            o = TTPoolManager.GetObjectFrom("Effect", fileName);
+            o = TTPoolManager.GetObjectFrom("Effect", o.name);
         }
 
         if (o != null)

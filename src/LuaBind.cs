@@ -609,20 +609,19 @@ public class LuaBind  {
 
     public static void ReFileName(string srcFileName, string destFileName)
     {
-        // The target folder is created when absent. When it exists, any old target file is removed
-        // first because File.Move fails if the destination exists.
+        // The target folder is created when absent. When it exists and the source is there, any old
+        // target file is removed first because File.Move fails if the destination exists.
         var p = Path.GetDirectoryName(destFileName);
         if (!Directory.Exists(p))
         {
             Directory.CreateDirectory(p);
         }
-        else
+        else if (File.Exists(srcFileName))
         {
             DeleteFile(destFileName);
         }
         Debug.Log("改名1：" + srcFileName + "----" + destFileName);
-        // A missing source is ignored silently, after the old destination may already have been
-        // deleted.
+        // A missing source is ignored silently, and the old destination is kept.
         if(File.Exists(srcFileName))
         {
             Debug.Log("改名2：" + srcFileName + "----" + destFileName);

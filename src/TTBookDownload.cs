@@ -41,60 +41,69 @@ public class TTBookDownload
     /// <param name="maxConnect">每个服务器的最大连接数</param>
     public void DownloadFiles(string[] urls, string[] outpaths, int maxConnect)
     {
-        stop = false;
-        max_count = urls.Length;
-        HTTPManager.MaxConnectionPerServer = ((byte)maxConnect);
-        down_urls = urls;
-        this.outpaths = outpaths;
-        for (var i = 0; i < urls.Length; ++i)
+        lock (activeRequests)
         {
-            addFileRequest(i);
+            stop = false;
+            max_count = urls.Length;
+            HTTPManager.MaxConnectionPerServer = ((byte)maxConnect);
+            down_urls = urls;
+            this.outpaths = outpaths;
+            for (var i = 0; i < urls.Length; ++i)
+            {
+                addFileRequest(i);
+            }
         }
     }
 
     public void stopAllRequest()
     {
-        if (activeRequests != null&&activeRequests.Count>0)
+        lock (activeRequests)
         {
-            try
+            if (activeRequests != null&&activeRequests.Count>0)
             {
-                timersTimer.Stop();
-                foreach (var kv in activeRequests)
+                try
                 {
-                    if (kv.Key.Tag != null)
+                    timersTimer.Stop();
+                    foreach (var kv in activeRequests)
                     {
-                        var fs = kv.Key.Tag as FileStream;
-                        if (fs != null)
-                            fs.Dispose();
+                        if (kv.Key.Tag != null)
+                        {
+                            var fs = kv.Key.Tag as FileStream;
+                            if (fs != null)
+                                fs.Dispose();
+                        }
+                        kv.Key.Clear();
+                        kv.Key.Abort();
                     }
-                    kv.Key.Clear();
-                    kv.Key.Abort();
+                    Debug.Log("==================================stopDownLoad-------------------------------");
                 }
-                Debug.Log("==================================stopDownLoad-------------------------------");
-            }
-            catch
-            {
+                catch
+                {
 
+                }
             }
         }
     }
     void timersTimer_Elapsed(object o, System.Timers.ElapsedEventArgs e)
     {
-        if (stop)
+        lock (activeRequests)
         {
-            stopAllRequest();
-        }
-        if (errIndexlist.Count + sucIndexlist.Count == max_count)
-        {
-            Debug.Log("timersTimer_Elapsed:" + errIndexlist.Count + ":" + sucIndexlist.Count);
-            activeRequests.Clear();
-
-            List<int> retry_list = new List<int>();
-            retry_list.AddRange(errIndexlist);
-            errIndexlist.Clear();
-            foreach (var err_index in retry_list)
+            if (stop)
             {
-                addFileRequest(err_index);
+                stopAllRequest();
+            }
+            if (errIndexlist.Count + sucIndexlist.Count == max_count)
+            {
+                Debug.Log("timersTimer_Elapsed:" + errIndexlist.Count + ":" + sucIndexlist.Count);
+                activeRequests.Clear();
+
+                List<int> retry_list = new List<int>();
+                retry_list.AddRange(errIndexlist);
+                errIndexlist.Clear();
+                foreach (var err_index in retry_list)
+                {
+                    addFileRequest(err_index);
+                }
             }
         }
     }
@@ -107,13 +116,17 @@ public class TTBookDownload
 
             request.OnStreamingData += OnData;
             request.OnHeadersReceived += OnHeadersReceived;
-            request.Tag = new FileStream(outpaths[index], FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite);
+            request.Tag = new FileStream(outpaths[index], FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
             request.Send();
             activeRequests.Add(request, index);
         }
         catch
         {
-
+            // Counted as an error, so the timer tries it again once the others are done.
+            if (!errIndexlist.Contains(index))
+            {
+                errIndexlist.Add(index);
+            }
         }
 
     }
@@ -124,21 +137,24 @@ public class TTBookDownload
     /// <param name="resp"></param>
     void OnHeadersReceived(HTTPRequest req, HTTPResponse resp)
     {
-        var range = resp.GetRange();
+        lock (activeRequests)
+        {
+            var range = resp.GetRange();
 
-        if (range != null)
-        {
-            InitDownLoadLength(activeRequests[req], range.ContentLength);
-        }
-        else
-        {
-            string header_content_length = resp.GetFirstHeaderValue("content-length");
-            if (header_content_length != null)
+            if (range != null)
             {
-                long temp_length = 0;
-                if (long.TryParse(header_content_length, out temp_length))
+                InitDownLoadLength(activeRequests[req], range.ContentLength);
+            }
+            else
+            {
+                string header_content_length = resp.GetFirstHeaderValue("content-length");
+                if (header_content_length != null)
                 {
-                    InitDownLoadLength(activeRequests[req], temp_length);
+                    long temp_length = 0;
+                    if (long.TryParse(header_content_length, out temp_length))
+                    {
+                        InitDownLoadLength(activeRequests[req], temp_length);
+                    }
                 }
             }
         }
@@ -164,17 +180,20 @@ public class TTBookDownload
     }
     bool OnData(HTTPRequest req, HTTPResponse resp, byte[] dataFragment, int dataFragmentLength)
     {
-        if (resp != null && resp.IsSuccess && req.Tag != null)
+        lock (activeRequests)
         {
-            if (cur_Length.ContainsKey(activeRequests[req]))
+            if (resp != null && resp.IsSuccess && req.Tag != null)
             {
-                cur_Length[activeRequests[req]] += dataFragmentLength;
+                if (cur_Length.ContainsKey(activeRequests[req]))
+                {
+                    cur_Length[activeRequests[req]] += dataFragmentLength;
+                }
+                var fs = req.Tag as FileStream;
+                fs.Write(dataFragment, 0, dataFragmentLength);
+                ProcessCallBack();
             }
-            var fs = req.Tag as FileStream;
-            fs.Write(dataFragment, 0, dataFragmentLength);
-            ProcessCallBack();
+            return true;
         }
-        return true;
     }
     void ProcessCallBack()
     {
@@ -195,66 +214,69 @@ public class TTBookDownload
     }
     void OnRequestFinished(HTTPRequest req, HTTPResponse resp)
     {
-        var fs = req.Tag as FileStream;
-        if (fs != null)
+        lock (activeRequests)
         {
-            fs.Dispose();
-            fs = null;
-        }
-        switch (req.State)
-        {
+            var fs = req.Tag as FileStream;
+            if (fs != null)
+            {
+                fs.Dispose();
+                fs = null;
+            }
+            switch (req.State)
+            {
 
-            case HTTPRequestStates.Finished:
-                if (resp.IsSuccess)
-                {
-                    sucIndexlist.Add(activeRequests[req]);
-                    Debug.Log("Done!" + down_urls[activeRequests[req]]);
-                }
-                else
-                {
+                case HTTPRequestStates.Finished:
+                    if (resp.IsSuccess)
+                    {
+                        sucIndexlist.Add(activeRequests[req]);
+                        Debug.Log("Done!" + down_urls[activeRequests[req]]);
+                    }
+                    else
+                    {
 
+                        if (activeRequests.ContainsKey(req))
+                        {
+                            File.Delete(outpaths[activeRequests[req]]);
+                            retryDownLoad(req, false);
+                        }
+                        Debug.Log("err1!!!state:" + req.State + ":" + down_urls[activeRequests[req]]);
+                        Debug.LogWarning(string.Format("Request finished Successfully, but the server sent an error. Status Code: {0}-{1} Message: {2}", resp.StatusCode, resp.Message, resp.DataAsText));
+
+
+                    }
+                    break;
+                case HTTPRequestStates.Aborted:
+                    if (activeRequests.ContainsKey(req))
+                    {
+                        File.Delete(outpaths[activeRequests[req]]);
+                        retryDownLoad(req, true);
+                        Debug.Log("abort!!!state:" + req.State + ":" + down_urls[activeRequests[req]]);
+                    }
+                    break;
+                case HTTPRequestStates.Error:
+                case HTTPRequestStates.TimedOut:
+                default:
                     if (activeRequests.ContainsKey(req))
                     {
                         File.Delete(outpaths[activeRequests[req]]);
                         retryDownLoad(req, false);
+                        Debug.Log("err2!!!state:" + req.State + ":" + down_urls[activeRequests[req]]);
+
                     }
-                    Debug.Log("err1!!!state:" + req.State + ":" + down_urls[activeRequests[req]]);
-                    Debug.LogWarning(string.Format("Request finished Successfully, but the server sent an error. Status Code: {0}-{1} Message: {2}", resp.StatusCode, resp.Message, resp.DataAsText));
-
-
-                }
-                break;
-            case HTTPRequestStates.Aborted:
-                if (activeRequests.ContainsKey(req))
-                {
-                    File.Delete(outpaths[activeRequests[req]]);
-                    retryDownLoad(req, true);
-                    Debug.Log("abort!!!state:" + req.State + ":" + down_urls[activeRequests[req]]);
-                }
-                break;
-            case HTTPRequestStates.Error:
-            case HTTPRequestStates.TimedOut:
-            default:
-                if (activeRequests.ContainsKey(req))
-                {
-                    File.Delete(outpaths[activeRequests[req]]);
-                    retryDownLoad(req, false);
-                    Debug.Log("err2!!!state:" + req.State + ":" + down_urls[activeRequests[req]]);
-
-                }
-                Debug.Log("Request Finished with Error! " + (req.Exception != null ? (req.Exception.Message + "\n" + req.Exception.StackTrace) : "No Exception"));
-                break;
-        }
-        if (activeRequests.ContainsKey(req))
-        {
-            activeRequests.Remove(req);
-        }
-        if (sucIndexlist.Count == max_count)
-        {
-            timersTimer.Close();
-            if (null != process)
+                    Debug.Log("Request Finished with Error! " + (req.Exception != null ? (req.Exception.Message + "\n" + req.Exception.StackTrace) : "No Exception"));
+                    break;
+            }
+            if (activeRequests.ContainsKey(req))
             {
-                process(DownloadLength, DownloadLength, max_count, max_count, true);
+                activeRequests.Remove(req);
+            }
+            if (sucIndexlist.Count == max_count)
+            {
+                timersTimer.Close();
+                if (null != process)
+                {
+                    process(DownloadLength, DownloadLength, max_count, max_count, true);
+                }
             }
         }
     }

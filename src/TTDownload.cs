@@ -96,7 +96,8 @@ public class TTDownload
 
             fileStream.Close();
             resStream.Close();
-            return true;
+            // size is still above 0 only when the loop was interrupted.
+            return size <= 0;
         }
         catch (Exception e)
         {

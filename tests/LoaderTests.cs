@@ -287,6 +287,7 @@ LuaBind.UnloadType('UnityEngine.Texture2D'); d = comic(); LuaBind.UnloadAll(); e
 LuaBind.WriteAllBytes(P..'s.lua', 'y=2'); lua = LuaBind.GetLua('s.lua')
 LuaBind.WriteAllText(P..'t.txt', 'hé'); txt = LuaBind.ReadAllText(P..'t.txt'); size = LuaBind.GetFileSize(P..'t.txt')
 LuaBind.ReFileName(P..'t.txt', P..'d/u.txt'); moved = LuaBind.FileExists(P..'d/u.txt') and not LuaBind.FileExists(P..'t.txt')
+LuaBind.ReFileName(P..'t.txt', P..'d/u.txt'); kept = LuaBind.ReadAllText(P..'d/u.txt')
 list = LuaBind.GetFileList(P..'d', '*.txt'); full = LuaBind.GetFileListByFullName(P, '*.txt', true)
 LuaBind.DeleteFile(P..'s.lua'); LuaBind.DeleteDirectory(P..'d')
 LuaBind.DeleteBookFiles(P..'book', function() deleted = true end)");
@@ -298,6 +299,7 @@ LuaBind.DeleteBookFiles(P..'book', function() deleted = true end)");
         Assert.Equal("hé", L["txt"]);
         Assert.Equal(6, L["size"]);
         Assert.Equal(true, L["moved"]);
+        Assert.Equal("hé", L["kept"]);
         Assert.Equal("u.txt", ((LuaTable)L["list"])[1]);
         Assert.Equal(Path.GetFullPath(p + "d/u.txt"), ((LuaTable)L["full"])[1]);
         Assert.False(File.Exists(p + "s.lua") || Directory.Exists(p + "d"));

@@ -48,12 +48,16 @@ public class TransferTests
         string url = Serve();
         File.WriteAllBytes(server.folder + "/a.bin", Bytes(5000));
         File.WriteAllBytes(server.folder + "/b.bin", Bytes(3000));
+        File.WriteAllBytes(Env.Root + "/m2", Bytes(5000)); // an older, longer copy
         var lua = Lua($@"U = '{url}'
 sync = tostring(LuaBind.DownloadSync('file://'..R..'/srv/a.bin', R..'/s1'))..tostring(LuaBind.DownloadSync(U..'/a.bin', R..'/s2'))
 LuaBind.Download(U..'/a.bin', R..'/d', function(c, t, ok) n = (n or 0) + 1 if c == t then got = c..'/'..t..tostring(ok) end end)
 LuaBind.MultiDownload({{U..'/a.bin', U..'/b.bin'}}, {{R..'/m1', R..'/m2'}}, 2, function(c, t, k, m, done)
   if done then fin = c..'/'..t..' '..k..'/'..m else parts = (parts or 0) + 1 end end)");
         Assert.Equal("truetrue", lua["sync"]);
+        var cut = new TTDownload();
+        cut.process = (c, t, ok) => cut.stop = true; // stopped after the first block
+        Assert.False(cut.DownloadFile("file://" + server.folder + "/a.bin", Env.Root + "/cut"));
         Assert.True(Env.Until(() => lua["got"] != null && lua["fin"] != null));
         Assert.Equal("5000/5000true", lua["got"]);
         Assert.True((int)lua["n"] > 1 && (int)lua["parts"] > 1);
@@ -69,19 +73,23 @@ LuaBind.MultiDownload({{U..'/a.bin', U..'/b.bin'}}, {{R..'/m1', R..'/m2'}}, 2, f
         silent.Stop();
     }
 
-    // Job 17: a failed download gives false and reports (0,0,false); a 404 in MultiDownload is retried until the file is there.
+    // Job 17: a failed download gives false and reports (0,0,false); MultiDownload retries a 404 until the file is there, and a missing folder until it is made.
     [Fact]
     public void FailedDownloadsReportFalseAndMultiDownloadRetries404()
     {
         string url = Serve();
+        File.WriteAllText(server.folder + "/g.bin", "g");
         var lua = Lua($@"U = '{url}'
+LuaBind.MultiDownload({{U..'/g.bin'}}, {{R..'/new/g'}}, 1, function(c, t, k, m, done) if done then fin2 = k..'/'..m end end)
 sync = LuaBind.DownloadSync(U..'/no.bin', R..'/s')
 LuaBind.Download('file://'..R..'/no.bin', R..'/d', function(c, t, ok) bad = c..'/'..t..tostring(ok) end)
 LuaBind.MultiDownload({{U..'/late.bin'}}, {{R..'/m'}}, 1, function(c, t, k, m, done) if done then fin = c..' '..k..'/'..m end end)");
         Assert.Equal(false, lua["sync"]);
         Assert.True(Env.Until(() => Env.Logged("err1!!!")));
         File.WriteAllText(server.folder + "/late.bin", "late");
-        Assert.True(Env.Until(() => lua["fin"] != null && lua["bad"] != null));
+        Directory.CreateDirectory(Env.Root + "/new");
+        Assert.True(Env.Until(() => lua["fin"] != null && lua["bad"] != null && lua["fin2"] != null));
+        Assert.Equal("g", Text(Env.Root + "/new/g"));
         Assert.Equal("0/0false", lua["bad"]);
         Assert.Equal("4 1/1", lua["fin"]);
         Assert.Equal("late", Text(Env.Root + "/m"));
