@@ -22,7 +22,8 @@ public class AudioLoader
             // As in the synchronous overloads, dots and slashes separate segments and the pool is
             // keyed by the last one, the clip's name.
             fileName = fileName.Replace('.', '/');
-            string shortName = fileName.Substring(fileName.LastIndexOf('/') + 1);
+            string[] paths = fileName.Split('/');
+            string shortName = paths[paths.Length - 1];
             UnityEngine.Object o = TTPoolManager.GetObjectFrom("Audio", shortName);
             if (o != null)
             {
