@@ -215,8 +215,8 @@ public class TTGridLayout : MonoBehaviour {
             else
             {
                 // An item whose index is now past the data end is moved in front of the first item
-                // with the previous index. Removing it shifts the list, so the item at the next
-                // position is skipped in this pass.
+                // with the previous index; with no index before the first, it stays in its slot,
+                // hidden, as GridResetFromFirst keeps surplus items.
                 TTGridItem first = allItem[i];
                 allItem.RemoveAt(i);
                 int lastIndex = allItem[0].dataIndex;
@@ -231,6 +231,11 @@ public class TTGridLayout : MonoBehaviour {
                         first.transform.localPosition = new Vector3(allItem[0].transform.localPosition.x - cellSize.x - spacing.x, first.transform.localPosition.y,
                             first.transform.localPosition.z);
                     allItem.Insert(0, first);
+                }
+                else
+                {
+                    allItem.Insert(i, first);
+                    first.gameObject.SetActive(false);
                 }
             }
         }

@@ -48,10 +48,10 @@ public class TTScrollCenter : ScrollRect {
         var nodeSize = vertical ? content.sizeDelta.y : content.sizeDelta.x;
         // The +1 absorbs float rounding, so that, e.g., a 1199.9-wide content with 400 cells still
         // counts as 3 pages.
-        childCount = (int)((nodeSize + 1) / gridSize);
+        childCount = (int)((nodeSize + spacing + 1) / (gridSize + spacing));
         var len = vertical ? prevPos - curPos : curPos - prevPos;
         // The page that was current when the drag began, rounded from the start position.
-        int mod = Mathf.RoundToInt(Mathf.Abs(prevPos) / gridSize);
+        int mod = Mathf.RoundToInt(Mathf.Abs(prevPos) / (gridSize + spacing));
         prevIndex = curIndex;
         // A drag longer than offset moves one page, clamped at the first and last pages; a shorter
         // drag snaps back to the same page.
@@ -83,8 +83,8 @@ public class TTScrollCenter : ScrollRect {
     {
         targetPos =
             vertical ?
-            new Vector2(content.anchoredPosition.x, (gridSize * index + spacing * (index - 1)) * (-1.0f))
-            : new Vector2((gridSize * index + spacing * (index - 1)) * (-1.0f), content.anchoredPosition.y);
+            new Vector2(content.anchoredPosition.x, (gridSize + spacing) * index * (-1.0f))
+            : new Vector2((gridSize + spacing) * index * (-1.0f), content.anchoredPosition.y);
     }
     private void ChangeDot()
     {

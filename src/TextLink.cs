@@ -70,17 +70,17 @@ public class TextLink : Text, IPointerDownHandler, IPointerUpHandler, IBeginDrag
                 // A vertex left of the current box means the range wrapped to a new line. The
                 // finished box is stored and a new one is started there.
                 if (pos.x < bounds.min.x) {
+                    bounds.Expand(2.0f);
                     hrefInfo.boxes.Add(new Rect(bounds.min, bounds.size));
                     bounds = new Bounds(pos, UnityEngine.Vector3.zero);
                 }
                 else {
                     bounds.Encapsulate(pos);
-                    var newSize = bounds.size;
-                    // Link boxes grow by 2 units in x and y around their centre after each vertex.
-                    // Sentence boxes get no such padding.
-                    bounds.size = new UnityEngine.Vector3(newSize.x + 2.0f, newSize.y + 2.0f, newSize.z);
                 }
             }
+            // Each link box grows by 2 units in x and y around its centre when it is stored.
+            // Sentence boxes get no such padding.
+            bounds.Expand(2.0f);
             hrefInfo.boxes.Add(new Rect(bounds.min, bounds.size));
         }
 
@@ -291,13 +291,16 @@ public class TextLink : Text, IPointerDownHandler, IPointerUpHandler, IBeginDrag
     public LuaFunction onPointerExitWord;
     public LuaFunction onMouseUp;
     public void OnBeginDrag(PointerEventData eventData) {
-        onBeginDrag.call(eventData);
+        if (onBeginDrag != null)
+            onBeginDrag.call(eventData);
     }
     public void OnDrag(PointerEventData eventData) {
-        onDrag.call(eventData);
+        if (onDrag != null)
+            onDrag.call(eventData);
     }
     public void OnEndDrag(PointerEventData eventData){
-        onEndDrag.call(eventData);
+        if (onEndDrag != null)
+            onEndDrag.call(eventData);
     }
 
     protected override void Start() {
@@ -311,7 +314,8 @@ public class TextLink : Text, IPointerDownHandler, IPointerUpHandler, IBeginDrag
 
     void Update() {
         if (Input.GetMouseButtonUp(0)) {
-            onMouseUp.call();
+            if (onMouseUp != null)
+                onMouseUp.call();
         }
 
 
@@ -322,7 +326,8 @@ public class TextLink : Text, IPointerDownHandler, IPointerUpHandler, IBeginDrag
 
         } else {
             if (lastFrameWordPointed) {
-                onPointerExitWord.call();
+                if (onPointerExitWord != null)
+                    onPointerExitWord.call();
                 lastFrameWordPointed = false;
             }
         }

@@ -177,7 +177,10 @@ LuaBind.GridStart(grid, true)", items.SelectMany(i => new object[] { i.name, i }
         Assert.Equal("0 1 2 3 4 5 6 / 0 1 2 3 4 5 6 0 ", shown);
         Assert.Equal(0f, items[0].localPosition.y);
         var content = (RectTransform)grid.transform;
-        grid.GridChangeData(4);
+        grid.GridChangeData(-3);
+        grid.GridRefreshAll();
+        Assert.Equal(new[] { 0, 1, 2, 3 }, items.Where(i => i.gameObject.activeSelf).Select(i => i.GetComponent<TTGridItem>().dataIndex).OrderBy(n => n));
+        grid.GridChangeData(7);
         Assert.Equal(660f, content.sizeDelta.y);
         grid.GridRefreshAll();
         grid.GridResetFromFirst(3);
@@ -200,15 +203,18 @@ LuaBind.GridStart(grid, true)", items.SelectMany(i => new object[] { i.name, i }
         Assert.Equal(0f, items[0].localPosition.x);
     }
 
-    // Job 29: a drag past offset eases one page on and turns its toggle on; a short drag snaps back; SetSelect; Reset.
+    // Job 29: with spaced pages, a drag past offset eases one page on or back and turns its toggle on; a short drag snaps back;
+    // SetSelect; Reset.
     [Fact]
     public void ScrollCenterPagesAndTurnsToggleOn()
     {
         Env.Fresh();
         var sc = Rect("pages", null, 400, 300).gameObject.AddComponent<TTScrollCenter>();
         sc.vertical = false;
-        var content = Rect("content", sc.transform, 1200, 300);
-        content.gameObject.AddComponent<GridLayoutGroup>().cellSize = new Vector2(400, 300);
+        var content = Rect("content", sc.transform, 1240, 300);
+        var layout = content.gameObject.AddComponent<GridLayoutGroup>();
+        layout.cellSize = new Vector2(400, 300);
+        layout.spacing = new Vector2(20, 0);
         sc.content = content;
         var toggles = Enumerable.Range(0, 3).Select(i => new GameObject("t" + i).AddComponent<Toggle>()).ToArray();
         sc.SetToggle(3, 0, null);
@@ -219,13 +225,16 @@ LuaBind.GridStart(grid, true)", items.SelectMany(i => new object[] { i.name, i }
         Assert.True(toggles[0].isOn);
         Drag(sc, -100, 0, 1);
         Env.Frames(80);
-        Assert.Equal(new object[] { -400f, 1, false, true, false }, new object[] { content.anchoredPosition.x, page, toggles[0].isOn, toggles[1].isOn, toggles[2].isOn });
+        Assert.Equal(new object[] { -420f, 1, false, true, false }, new object[] { content.anchoredPosition.x, page, toggles[0].isOn, toggles[1].isOn, toggles[2].isOn });
         Drag(sc, -40, 0, 1);
         Env.Frames(80);
-        Assert.Equal(-400f, content.anchoredPosition.x);
+        Assert.Equal(-420f, content.anchoredPosition.x);
+        Drag(sc, 100, 0, 1);
+        Env.Frames(80);
+        Assert.Equal(new object[] { 0f, true }, new object[] { content.anchoredPosition.x, toggles[0].isOn });
         sc.SetSelect(2);
         Env.Frames(80);
-        Assert.Equal(-800f, content.anchoredPosition.x);
+        Assert.Equal(-840f, content.anchoredPosition.x);
         sc.Reset();
         Env.Frames(5);
         Assert.Equal(0f, content.anchoredPosition.x);
@@ -269,13 +278,18 @@ link:GetSentenceText(TTUtil.currentSentenceText)", "link", link);
         // Characters are 14 wide from x -200: "open" spans -158..-102, "now" -88..-46, y 6..20.
         link.OnPointerDown(At(-130, 13));
         link.OnPointerUp(At(-130, 13));
+        link.OnPointerDown(At(-166, 13));
         link.OnPointerDown(At(-190, 13));
         link.OnPointerDown(At(-60, 13));
         Assert.True(Env.Logged("click the sentence:now"));
         Input.mousePosition = new Vector3(-130, 13);
         Env.Frames(1);
         Input.mousePosition = new Vector3(0, -100);
+        Input.ReleaseMouseButton(0);
         Env.Frames(1);
+        link.OnBeginDrag(At(0, 0));
+        link.OnDrag(At(0, 0));
+        link.OnEndDrag(At(0, 0));
         Assert.Equal("down:door up:door exit", G("ev"));
     }
 

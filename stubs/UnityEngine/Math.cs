@@ -168,6 +168,7 @@ namespace UnityEngine
         public Vector3 max => center + extents;
         public void SetMinMax(Vector3 min, Vector3 max) { extents = (max - min) * 0.5f; center = min + extents; }
         public void Encapsulate(Vector3 p) => SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
+        public void Expand(float amount) => extents += Vector3.one * (amount * 0.5f);
         public override string ToString() => $"Center: {center}, Extents: {extents}";
     }
 
