@@ -563,9 +563,8 @@ public class LuaBind  {
         LuaTable t = new LuaTable(LuaState.main);
         for (int i = 0; i < files.Length; i++)
         {
-            // The paths returned are relative to path. This assumes path has no trailing
-            // separator, e.g. "/a/b" plus "/a/b/c.txt" gives "c.txt".
-            t[i + 1] = files[i].FullName.Remove(0, path.Length + 1);
+            // The paths returned are relative to path, e.g. "/a/b" plus "/a/b/c.txt" gives "c.txt".
+            t[i + 1] = files[i].FullName.Remove(0, dir.FullName.TrimEnd('/', '\\').Length + 1);
         }
         return t;
     }

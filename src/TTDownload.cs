@@ -120,8 +120,12 @@ public class TTDownload
     public long GetDownloadFileSize(string fileUrl)
     {
         HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(new Uri(fileUrl));
-        string andMaxValue = req.GetResponse().Headers[HttpResponseHeader.ContentRange];
-        string contentLength = req.GetResponse().Headers[HttpResponseHeader.ContentLength];
+        string andMaxValue, contentLength;
+        using (WebResponse resp = req.GetResponse())
+        {
+            andMaxValue = resp.Headers[HttpResponseHeader.ContentRange];
+            contentLength = resp.Headers[HttpResponseHeader.ContentLength];
+        }
         if (!string.IsNullOrEmpty(contentLength))
         {
             return Convert.ToInt64(contentLength);

@@ -41,7 +41,7 @@ public class TTEncrypter
     {
         try
         {
-            FileStream file = new FileStream(fileName, FileMode.Open);
+            FileStream file = new FileStream(fileName, FileMode.Open, FileAccess.Read);
             byte[] retVal = md5.ComputeHash(file);
             file.Close();
 

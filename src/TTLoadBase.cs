@@ -282,13 +282,13 @@ public class TTLoadBase : TTSingleton<TTLoadBase> {
                 yield break;
             }
             
+            //开始load
+            WWW w = new WWW(TTLoadHelp.GetAbPath(Instance.assetInfo[abName].stream, true) + "/" + abName + ".ab");
             Instance.loadCount++;
             if (!Instance.loadDic.ContainsKey(abName)) {
                 Instance.loadDic.Add(abName, string.Empty);
             }
             
-            //开始load
-            WWW w = new WWW(TTLoadHelp.GetAbPath(Instance.assetInfo[abName].stream, true) + "/" + abName + ".ab");
             yield return w;
             if (w.error == null) {
                 ab = w.assetBundle;

@@ -70,7 +70,8 @@ public class TTLoadFile : TTSingleton<TTLoadFile> {
                     }
                 }
             }
-        } catch {
+        } catch (Exception e) {
+            Debug.LogException(e);
         }
         return null;
     }

@@ -58,6 +58,7 @@ public class TTLoadHelp {
                 FileStream fs = File.OpenRead(path);
                 bytes = new byte[fs.Length];
                 int readNum = fs.Read(bytes, 0, (int)fs.Length);
+                fs.Close();
                 if (readNum == 0) {
                     bytes = null;
                 }

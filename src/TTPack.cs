@@ -42,7 +42,8 @@ public class TTPack
         inPath = inPath.Replace("\\", "/");
         if (inPath.EndsWith("/")) inPath = inPath.Substring(0, inPath.LastIndexOf('/'));
 
-        Pack(inPath, outPath, list.Length, list);
+        // .meta files are skipped by Pack, so they are left out of the count too.
+        Pack(inPath, outPath, Array.FindAll(list, info => !info.Extension.Equals(".meta")).Length, list);
     }
 
     #region 解压文件

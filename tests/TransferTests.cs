@@ -58,6 +58,8 @@ LuaBind.MultiDownload({{U..'/a.bin', U..'/b.bin'}}, {{R..'/m1', R..'/m2'}}, 2, f
         var cut = new TTDownload();
         cut.process = (c, t, ok) => cut.stop = true; // stopped after the first block
         Assert.False(cut.DownloadFile("file://" + server.folder + "/a.bin", Env.Root + "/cut"));
+        // More size queries than connections per server: each one's answer is closed.
+        Assert.True(System.Threading.Tasks.Task.Run(() => { for (int i = 0; i < 3; i++) Assert.Equal(5000L, cut.GetDownloadFileSize(url + "/a.bin")); }).Wait(10000));
         Assert.True(Env.Until(() => lua["got"] != null && lua["fin"] != null));
         Assert.Equal("5000/5000true", lua["got"]);
         Assert.True((int)lua["n"] > 1 && (int)lua["parts"] > 1);
@@ -95,7 +97,7 @@ LuaBind.MultiDownload({{U..'/late.bin'}}, {{R..'/m'}}, 1, function(c, t, k, m, d
         Assert.Equal("late", Text(Env.Root + "/m"));
     }
 
-    // Job 18: UnpackZip unzips <dir>/78.zip into <dir> with progress; PackFolder/PackFiles write count, then size, name length, name, bytes.
+    // Job 18: UnpackZip unzips <dir>/78.zip into <dir> with progress; PackFolder/PackFiles write count (.meta files left out), then size, name length, name, bytes.
     [Fact]
     public void UnpackZipBesideItAndPackFolderAndFiles()
     {
@@ -114,7 +116,7 @@ LuaBind.MultiDownload({{U..'/late.bin'}}, {{R..'/m'}}, 1, function(c, t, k, m, d
         File.WriteAllText(root + "/in/x.meta", "m");
         TTPack.PackFolder(root + "/in/", root + "/all.pk");
         Assert.Equal("2:a.txt=aa,sub/b.txt=bbb", Packed(root + "/all.pk"));
-        TTPack.PackFiles(root + "/in", root + "/one.pk", new[] { new FileInfo(root + "/in/sub/b.txt") });
+        TTPack.PackFiles(root + "/in", root + "/one.pk", new[] { new FileInfo(root + "/in/sub/b.txt"), new FileInfo(root + "/in/x.meta") });
         Assert.Equal("1:sub/b.txt=bbb", Packed(root + "/one.pk"));
     }
 
