@@ -12,39 +12,35 @@ public class TTUploadFiles
 
 	public void UploadFiles(string url, string[] paths, string uid, string bookid, string chapter)
 	{
-		BestHTTP.HTTPRequest hTTPRequest = new BestHTTP.HTTPRequest(new System.Uri(url), BestHTTP.HTTPMethods.Post, new BestHTTP.OnRequestFinishedDelegate(this.OnRequestFinished));
+		BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new System.Uri(url), BestHTTP.HTTPMethods.Post, OnRequestFinished);
 		// ext comes only from the first path's last dot segment, so "a/b.mp3" gives "mp3" for
 		// every part. paths needs at least one entry, and a first path with no dot sends the whole
 		// path as ext.
-		string[] array = paths[0].Split(new char[]
-		{
-			'.'
-		});
-		hTTPRequest.AddField("uid", uid);
-		hTTPRequest.AddField("bookid", bookid);
-		hTTPRequest.AddField("chapter", chapter);
-		hTTPRequest.AddField("ext", array[array.Length - 1]);
+		string[] parts = paths[0].Split('.');
+		request.AddField("uid", uid);
+		request.AddField("bookid", bookid);
+		request.AddField("chapter", chapter);
+		request.AddField("ext", parts[parts.Length - 1]);
 		for (int i = 0; i < paths.Length; i++)
 		{
 			// Missing files are skipped silently, so the server can receive fewer content[] parts
 			// than paths.
 			if (System.IO.File.Exists(paths[i]))
 			{
-				hTTPRequest.AddBinaryData("content[]", System.IO.File.ReadAllBytes(paths[i]));
+				request.AddBinaryData("content[]", System.IO.File.ReadAllBytes(paths[i]));
 			}
 		}
-		hTTPRequest.DisableCache = true;
-		hTTPRequest.OnUploadProgress += new BestHTTP.OnUploadProgressDelegate(this.OnUploadProgress);
-		hTTPRequest.Tag = string.Empty;
-		hTTPRequest.Send();
+		request.DisableCache = true;
+		request.OnUploadProgress += OnUploadProgress;
+		request.Tag = string.Empty;
+		request.Send();
 	}
 
 	private void OnUploadProgress(BestHTTP.HTTPRequest originalRequest, long uploaded, long uploadLength)
 	{
-		System.Action<long, long, bool> action = this.process;
-		if (action != null)
+		if (process != null)
 		{
-			action(uploaded, uploadLength, false);
+			process(uploaded, uploadLength, false);
 		}
 	}
 
@@ -55,10 +51,9 @@ public class TTUploadFiles
 		{
 			fileStream.Dispose();
 		}
-		BestHTTP.HTTPRequestStates state = req.State;
 		// resp is read only when the state is Finished, because on error, abort or timeout it may
 		// be null.
-		if (state != BestHTTP.HTTPRequestStates.Finished)
+		if (req.State != BestHTTP.HTTPRequestStates.Finished)
 		{
 			UnityEngine.Debug.Log("Request Finished with Error! " + ((req.Exception == null) ? "No Exception" : (req.Exception.Message + "\n" + req.Exception.StackTrace)));
 		}
