@@ -310,8 +310,6 @@ public class TextLink : Text, IPointerDownHandler, IPointerUpHandler, IBeginDrag
         uiCamera = GameObject.FindGameObjectWithTag("UICamera").GetComponent<Camera>();
     }
 
-    static Comparison<RichTextIndex> hmm;
-
     void Update() {
         if (Input.GetMouseButtonUp(0)) {
             if (onMouseUp != null)
