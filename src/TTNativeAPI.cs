@@ -10,10 +10,10 @@ public class TTNativeAPI : MonoBehaviour
     private static AndroidJavaClass _helper;
     private static readonly Dictionary<string, AndroidJavaClass> _helpers = new Dictionary<string, AndroidJavaClass>();
     [DoNotToLua]
-    public static AndroidJavaClass get_helper(string s)
+    public static AndroidJavaClass GetHelper(string className)
     {
        AndroidJavaClass c;
-       if (!_helpers.TryGetValue(s, out c)) _helpers[s] = c = new AndroidJavaClass("com.draretec.unityhelper." + s);
+       if (!_helpers.TryGetValue(className, out c)) _helpers[className] = c = new AndroidJavaClass("com.draretec.unityhelper." + className);
        return c;
     }
 
@@ -84,7 +84,7 @@ public class TTNativeAPI : MonoBehaviour
         }
         else
         {
-            get_helper(scene).Call(method, args);
+            GetHelper(scene).Call(method, args);
         }
     }
 
@@ -94,7 +94,7 @@ public class TTNativeAPI : MonoBehaviour
         {
             return ajo.Call<string>(method, args);
         }
-        return get_helper(scene).Call<string>(method, args);
+        return GetHelper(scene).Call<string>(method, args);
     }
 
     public static int CallInt(string scene, string method, params object[] args)
@@ -103,7 +103,7 @@ public class TTNativeAPI : MonoBehaviour
         {
             return ajo.Call<int>(method, args);
         }
-        return get_helper(scene).Call<int>(method, args);
+        return GetHelper(scene).Call<int>(method, args);
     }
 
     public static bool CallBool(string scene, string method, params object[] args)
@@ -112,7 +112,7 @@ public class TTNativeAPI : MonoBehaviour
         {
             return ajo.Call<bool>(method, args);
         }
-        return get_helper(scene).Call<bool>(method, args);
+        return GetHelper(scene).Call<bool>(method, args);
     }
 
     //Static
@@ -124,7 +124,7 @@ public class TTNativeAPI : MonoBehaviour
         }
         else
         {
-            get_helper(scene).CallStatic(method, args);
+            GetHelper(scene).CallStatic(method, args);
         }
     }
 
@@ -134,7 +134,7 @@ public class TTNativeAPI : MonoBehaviour
         {
             return helper.CallStatic<string>(method, args);
         }
-        return get_helper(scene).CallStatic<string>(method, args);
+        return GetHelper(scene).CallStatic<string>(method, args);
     }
 
     public static int CallStaticInt(string scene, string method, params object[] args)
@@ -143,7 +143,7 @@ public class TTNativeAPI : MonoBehaviour
         {
             return helper.CallStatic<int>(method, args);
         }
-        return get_helper(scene).CallStatic<int>(method, args);
+        return GetHelper(scene).CallStatic<int>(method, args);
     }
 
     public static bool CallStaticBool(string scene, string method, params object[] args)
@@ -152,7 +152,7 @@ public class TTNativeAPI : MonoBehaviour
         {
             return helper.CallStatic<bool>(method, args);
         }
-        return get_helper(scene).CallStatic<bool>(method, args);
+        return GetHelper(scene).CallStatic<bool>(method, args);
     }
 
     #endregion
