@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class TTNetwork : TTSingleton<TTNetwork>
 {
-    private NetworkManager networkManger;
+    private NetworkManager networkManager;
     private readonly int sendHeadLength = 10;
     private readonly int headLength = 6;
     /// <summary>Seconds between heartbeats (id 67174401, no body) while connected; 0 sends none.</summary>
@@ -28,17 +28,17 @@ public class TTNetwork : TTSingleton<TTNetwork>
 
     void initNetwork()
     {
-        networkManger = new NetworkManager();
-        networkManger.OnReceiveMsgCallBack += ProcessReceivedMessage;
-        networkManger.OnConnectCallBack += OnConnect;
-        networkManger.OnDisConnectCallBack += OnDisConnect;
+        networkManager = new NetworkManager();
+        networkManager.OnReceiveMsgCallBack += ProcessReceivedMessage;
+        networkManager.OnConnectCallBack += OnConnect;
+        networkManager.OnDisConnectCallBack += OnDisConnect;
     }
 
     void Update()
     {
-        if(networkManger != null)
+        if(networkManager != null)
         {
-            networkManger.Update();
+            networkManager.Update();
             if (heartBeatTime > 0 && isConnect && (heartBeatPassed += Time.deltaTime) >= heartBeatTime)
             {
                 heartBeatPassed = 0;
@@ -49,9 +49,9 @@ public class TTNetwork : TTSingleton<TTNetwork>
 
     protected override void OnDestroy()
     {
-        if (networkManger != null)
+        if (networkManager != null)
         {
-            networkManger.Destroy();
+            networkManager.Destroy();
         }
         base.OnDestroy();
         Close();
@@ -71,13 +71,13 @@ public class TTNetwork : TTSingleton<TTNetwork>
 
     public void Connect(string ip, int port, Action<int> result)
     {
-        if(networkManger == null)
+        if(networkManager == null)
         {
             initNetwork();
         }
         Debug.Log("TTNetwork Connect");
-        networkManger.Close();
-        networkManger.SendConnect(ip, port, NetPackageType.BaseHead, (int code) => {
+        networkManager.Close();
+        networkManager.SendConnect(ip, port, NetPackageType.BaseHead, (int code) => {
             Loom.In(delegate { if (result != null) result(code); });
         });
 
@@ -86,10 +86,10 @@ public class TTNetwork : TTSingleton<TTNetwork>
     public void Close()
     {
         Debug.Log("TTNetwork Close");
-        if (networkManger != null)
+        if (networkManager != null)
         {
-            networkManger.Close();
-            networkManger = null;
+            networkManager.Close();
+            networkManager = null;
         }
     }
         
@@ -97,16 +97,16 @@ public class TTNetwork : TTSingleton<TTNetwork>
     {
         get
         {
-            if (networkManger == null) return false;
-            return networkManger.isConnect;
+            if (networkManager == null) return false;
+            return networkManager.isConnect;
         }
     }
     public bool isConnecting
     {
         get
         {
-            if (networkManger == null) return false;
-            return networkManger.isConnecting;
+            if (networkManager == null) return false;
+            return networkManager.isConnecting;
         }
     }
 
@@ -122,8 +122,8 @@ public class TTNetwork : TTSingleton<TTNetwork>
     public void SendMsg(int id,byte[] bytes)
     {
         byte[] sendBytes = ProcessSendMsg(id, bytes);
-        if(networkManger != null && networkManger.isConnect)
-            networkManger.SendBytesWithoutSize(sendBytes);
+        if(networkManager != null && networkManager.isConnect)
+            networkManager.SendBytesWithoutSize(sendBytes);
     }
 
     private byte[] ProcessSendMsg(int id, byte[] bytes)
@@ -139,14 +139,14 @@ public class TTNetwork : TTSingleton<TTNetwork>
 
 
         UInt16 sumLen = (UInt16)(bytes.Length + 8);
-        byte[] req_len = BitConverter.GetBytes(Convert.ToUInt16(sumLen));
+        byte[] req_len = BitConverter.GetBytes(sumLen);
 
         byte[] req_sn = BitConverter.GetBytes(IPAddress.HostToNetworkOrder(len));
 
         datas[0] = req_len[1];
         datas[1] = req_len[0];
 
-        req_sn = BitConverter.GetBytes((int)id);
+        req_sn = BitConverter.GetBytes(id);
         datas[2] = req_sn[0];
         datas[3] = req_sn[1];
         datas[4] = req_sn[2];
@@ -168,7 +168,7 @@ public class TTNetwork : TTSingleton<TTNetwork>
 
     void ProcessReceivedMessage(byte[] bytes)
     {
-        int msgId = (int)IPAddress.NetworkToHostOrder((int)BitConverter.ToUInt32(bytes, 0));
+        int msgId = IPAddress.NetworkToHostOrder((int)BitConverter.ToUInt32(bytes, 0));
         int msgCode = IPAddress.NetworkToHostOrder((short)BitConverter.ToUInt16(bytes, 4));
         if (msgCode < 0)
         {
