@@ -84,7 +84,7 @@ public class TTGridLayout : MonoBehaviour {
             // Moving back: the last item is recycled in front of the first and shows the previous
             // data index.
             TTGridItem last = allItem[allItem.Count - 1];
-            int fisrtIndex = allItem[0].dataIndex;
+            int firstIndex = allItem[0].dataIndex;
             float posOffset = 0;
             if (isVertical)
                 posOffset = last.transform.position.y - mark.y;
@@ -92,11 +92,11 @@ public class TTGridLayout : MonoBehaviour {
                 posOffset = mark.x - last.transform.position.x;
             // Uses the same mark test as forward scrolling, with the opposite sign, and never goes
             // below data index 0.
-            if (fisrtIndex > 0 && posOffset < 0)
+            if (firstIndex > 0 && posOffset < 0)
             {
-                fisrtIndex--;
+                firstIndex--;
                 allItem.RemoveAt(allItem.Count - 1);
-                last.Refresh(fisrtIndex);
+                last.Refresh(firstIndex);
                 if (isVertical)
                     last.transform.localPosition = new Vector3(last.transform.localPosition.x, allItem[0].transform.localPosition.y + cellSize.y + spacing.y, last.transform.localPosition.z);
                 else
@@ -174,15 +174,15 @@ public class TTGridLayout : MonoBehaviour {
             (tran as RectTransform).anchoredPosition = new Vector2(offset, (tran as RectTransform).anchoredPosition.y);
             offset += cellSize.x + spacing.x;
         }
-        TTGridItem scp;
-        if ((scp = tran.GetComponent<TTGridItem>()) == null)
+        TTGridItem item;
+        if ((item = tran.GetComponent<TTGridItem>()) == null)
         {
-            scp = tran.gameObject.AddComponent<TTGridItem>();
+            item = tran.gameObject.AddComponent<TTGridItem>();
         }
-        scp.dataIndex = index;
-        scp.callBack = luaAction;
-        allItem.Add(scp);
-        scp.Refresh(index);
+        item.dataIndex = index;
+        item.callBack = luaAction;
+        allItem.Add(item);
+        item.Refresh(index);
     }
 
     /// 开始执行
@@ -277,7 +277,6 @@ public class TTGridLayout : MonoBehaviour {
         GridStart(false);
         GridInit(dataNum);
         allItem = list;
-        list = null;
         // The offset starts one step past the end, so each visible item, walking backward, lands
         // on the last rows of the data.
         offset = isVertical ? -1f * (cellSize.y + spacing.y) * dataCount : (cellSize.x + spacing.x) * dataCount;
