@@ -72,7 +72,7 @@ public class TTDownload
             byte[] bytes = new byte[MAX_READ];
             int size = 0;
 
-            size = resStream.Read(bytes, 0, (int)MAX_READ);
+            size = resStream.Read(bytes, 0, MAX_READ);
             while (size > 0)
             {
                 if (stop)
@@ -91,7 +91,7 @@ public class TTDownload
                 if (null != process)
                     process(cur, max, true);
 
-                size = resStream.Read(bytes, 0, (int)MAX_READ);
+                size = resStream.Read(bytes, 0, MAX_READ);
             }
 
             fileStream.Close();
@@ -120,25 +120,25 @@ public class TTDownload
     public long GetDownloadFileSize(string fileUrl)
     {
         HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(new Uri(fileUrl));
-        string andMaxValue, contentLength;
+        string contentRange, contentLength;
         using (WebResponse resp = req.GetResponse())
         {
-            andMaxValue = resp.Headers[HttpResponseHeader.ContentRange];
+            contentRange = resp.Headers[HttpResponseHeader.ContentRange];
             contentLength = resp.Headers[HttpResponseHeader.ContentLength];
         }
         if (!string.IsNullOrEmpty(contentLength))
         {
             return Convert.ToInt64(contentLength);
         }
-        if (string.IsNullOrEmpty(andMaxValue))
+        if (string.IsNullOrEmpty(contentRange))
         {
             return 0L;
         }
-        andMaxValue = andMaxValue.Replace(" ", string.Empty).Replace("bytes", string.Empty);
-        string[] strArray = andMaxValue.Split(new char[] { '/' });
-        if (strArray.Length == 2)
+        contentRange = contentRange.Replace(" ", string.Empty).Replace("bytes", string.Empty);
+        string[] parts = contentRange.Split('/');
+        if (parts.Length == 2)
         {
-            return Convert.ToInt64(strArray[1]);
+            return Convert.ToInt64(parts[1]);
         }
         return 0L;
     }
