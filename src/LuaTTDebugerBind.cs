@@ -47,9 +47,9 @@ public class LuaTTDebugerBind
         TTDebuger.LogWarning(message, customType);
     }
 
-    public static void RegisterCommand(string commandString, Func<string[], object> commandCallback,string CMD_Discribes)
+    public static void RegisterCommand(string commandString, Func<string[], object> commandCallback,string describe)
     {
-        TTDebuger.RegisterCommand(commandString, commandCallback, CMD_Discribes);
+        TTDebuger.RegisterCommand(commandString, commandCallback, describe);
     }
 
     public static void UnRegisterCommand(string commandString)
@@ -67,20 +67,20 @@ public class LuaTTDebugerBind
     [SLua.StaticExportAttribute]
     static public int WriteBuffer(System.IntPtr l)
     {
-        var tp = SLua.LuaDLL.lua_type(l, 1);
-        if (tp == SLua.LuaTypes.LUA_TSTRING)
+        var type = SLua.LuaDLL.lua_type(l, 1);
+        if (type == SLua.LuaTypes.LUA_TSTRING)
         {
-            int _len;
-            IntPtr _src = SLua.LuaDLL.luaS_tolstring32(l, 1, out _len);
+            int len;
+            IntPtr src = SLua.LuaDLL.luaS_tolstring32(l, 1, out len);
             // A zero-length string is logged as an error and no file is written.
-            if (_len > 0)
+            if (len > 0)
             {
-                byte[] _bytes = new byte[_len];
-                System.Runtime.InteropServices.Marshal.Copy(_src, _bytes, 0, _len);
+                byte[] bytes = new byte[len];
+                System.Runtime.InteropServices.Marshal.Copy(src, bytes, 0, len);
                 // The file name is the current realtimeSinceStartup under Application.dataPath,
                 // for example ".../12.5.bytes". Two writes with the same time value go to the same
                 // file.
-                System.IO.File.WriteAllBytes(Application.dataPath + "/" + UnityEngine.Time.realtimeSinceStartup + ".bytes", _bytes);
+                System.IO.File.WriteAllBytes(Application.dataPath + "/" + UnityEngine.Time.realtimeSinceStartup + ".bytes", bytes);
 
             }
             else
@@ -104,8 +104,7 @@ public class LuaTTDebugerBind
     {
         try
         {
-            var value_bytes = System.IO.File.ReadAllBytes(Application.dataPath + "/" + fileFullName);
-            return value_bytes;
+            return System.IO.File.ReadAllBytes(Application.dataPath + "/" + fileFullName);
         }
         catch (Exception e)
         {
