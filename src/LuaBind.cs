@@ -286,16 +286,16 @@ public class LuaBind  {
             LuaTypes t = LuaDLL.lua_type(l, 1);
             if (t == LuaTypes.LUA_TSTRING)
             {
-                int lenth;
-                var str = LuaDLL.luaS_tolstring32(l, 1, out lenth);
+                int length;
+                var str = LuaDLL.luaS_tolstring32(l, 1, out length);
                 if (str != IntPtr.Zero)
                 {
-                    byte[] buffer = new byte[lenth];
-                    Marshal.Copy(str, buffer, 0, lenth);
+                    byte[] buffer = new byte[length];
+                    Marshal.Copy(str, buffer, 0, length);
                     // An 8-byte string is read as a little-endian-per-platform ulong, so a 64-bit
                     // id packed into a string prints as a number. For example, bytes
                     // 1,0,0,0,0,0,0,0 print "1" on little-endian.
-                    if (lenth == 8)
+                    if (length == 8)
                     {
                         LuaObject.pushValue(l, true);
                         LuaObject.pushValue(l, System.BitConverter.ToUInt64(buffer, 0).ToString());
@@ -599,8 +599,7 @@ public class LuaBind  {
     {
         if (File.Exists(path))
         {
-            FileInfo fif = new FileInfo(path);
-            return fif.Length;
+            return new FileInfo(path).Length;
         }
         // A missing file and an empty file both report 0.
         return 0;
@@ -667,7 +666,6 @@ public class LuaBind  {
         if (ac != null)
         {
             Debug.Log("ddd4");
-            var s = Application.persistentDataPath + "/books/78/Chapter_1/sentence/21.mp3";
             fn.call(ac);
         }
     }
