@@ -62,40 +62,39 @@ public class TTEffectAutoDisabled : MonoBehaviour
 
     void Init(bool isEditor)
     {
-        ParticleSystem[] tempdds = this.GetComponentsInChildren<ParticleSystem>(true);
+        ParticleSystem[] particles = this.GetComponentsInChildren<ParticleSystem>(true);
 
-        for (int i = 0; tempdds != null && i < tempdds.Length; i++)
+        for (int i = 0; particles != null && i < particles.Length; i++)
         {
             // continue if enable loop
-            if (tempdds[i].main.loop) { continue; }
+            if (particles[i].main.loop) { continue; }
 
-            float temp;
             // Start delay counts toward length: 0.2 s delay + 1.5 s duration = 1.7 s.
-            temp = tempdds[i].main.startDelayMultiplier + tempdds[i].main.duration;
+            float length = particles[i].main.startDelayMultiplier + particles[i].main.duration;
 
-            if (temp > m_timeToDespwn)
+            if (length > m_timeToDespwn)
             {
-                m_timeToDespwn = temp;
+                m_timeToDespwn = length;
             }
         }
 
-        Animator[] animator = this.GetComponentsInChildren<Animator>(true);
+        Animator[] animators = this.GetComponentsInChildren<Animator>(true);
 
-        for (int j = 0; animator != null && j < animator.Length; j++)
+        for (int j = 0; animators != null && j < animators.Length; j++)
         {
-            if (animator[j].runtimeAnimatorController == null) { continue; }
+            if (animators[j].runtimeAnimatorController == null) { continue; }
 
-            AnimationClip[] animationClips = animator[j].runtimeAnimatorController.animationClips;
+            AnimationClip[] animationClips = animators[j].runtimeAnimatorController.animationClips;
 
             for (int i = 0; animationClips != null && i < animationClips.Length; i++)
             {
                 if (animationClips[i] != null && animationClips[i].wrapMode != WrapMode.Loop)
                 {
-                    float temp = animationClips[i].length;
+                    float length = animationClips[i].length;
 
-                    if (temp > m_timeToDespwn)
+                    if (length > m_timeToDespwn)
                     {
-                        m_timeToDespwn = temp;
+                        m_timeToDespwn = length;
                     }
                 }
             }
