@@ -83,8 +83,8 @@ public class TTUpgrade : MonoBehaviour {
         if (svrVersion.review == curVersion.app) {
             TTUtil.isReview = true;
         }
-        FieldInfo[] fieldstest = svrVersion.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public);
-        foreach (var item in fieldstest) {
+        FieldInfo[] svrFields = svrVersion.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public);
+        foreach (var item in svrFields) {
             var key = item.Name;
             var value = item.GetValue(svrVersion);
             if (!TTUtil.versionInfoDic.ContainsKey(key)) {
@@ -229,7 +229,7 @@ public class TTUpgrade : MonoBehaviour {
             //直接显示进度条 按文件算的
             if (progressBar != null) {
                 progressBar.gameObject.SetActive(true);
-                progressBar.value = (float)(curCount + 1) / (float)totalCount;
+                progressBar.value = (float)(curCount + 1) / totalCount;
             }
             if (bar_txt != null) {
                 bar_txt.text = string.Format("正在更新,下载文件{0}/{1}", curCount + 1, totalCount);
@@ -320,8 +320,7 @@ public class TTUpgrade : MonoBehaviour {
     public void DownloadNewApp() {
         tip_timeout.SetActive(false);
         tip_upgradeApp.SetActive(false);
-        string url = appurl;
-        Application.OpenURL(url);
+        Application.OpenURL(appurl);
     }
 
     public void RefuseUpdate() {
