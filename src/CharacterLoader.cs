@@ -13,15 +13,9 @@ public class CharacterLoader
         //ab
         if (TTLoadHelp.LoadFromAB("character"))
         {
-            {
-
-
-                // The asset name is fileName unchanged, so "hero.a" looks for asset "hero.a" in
-                // bundle "char.hero.a".
-                TTSingleton<TTLoadBase>.Instance.LoadAssetAsync("char." + fileName, fileName, callback);
-
-            }
-
+            // The asset name is fileName unchanged, so "hero.a" looks for asset "hero.a" in
+            // bundle "char.hero.a".
+            TTSingleton<TTLoadBase>.Instance.LoadAssetAsync("char." + fileName, fileName, callback);
         }
         else
         {

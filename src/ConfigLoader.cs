@@ -18,7 +18,7 @@ public class ConfigLoader {
             if (o == null)
                 return null;
 
-            byte[] data = ((o) as TextAsset).bytes;
+            byte[] data = (o as TextAsset).bytes;
             // Only bundle data passes through EncryptLua and BOM stripping. Editor files are
             // returned as read.
             byte[] bytes = TTLoadHelp.EncryptLua(data);
@@ -63,7 +63,7 @@ public class ConfigLoader {
             if (o == null)
                 return null;
 
-            byte[] data = ((o) as TextAsset).bytes;
+            byte[] data = (o as TextAsset).bytes;
             byte[] bytes = TTLoadHelp.EncryptLua(data);
             bytes = SLua.LuaState.CleanUTF8Bom(bytes);
             return Encoding.UTF8.GetString(bytes);

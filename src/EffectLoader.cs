@@ -25,7 +25,7 @@ public class EffectLoader
             {
                 if (obj!=null)
                 {
-                    TTPoolManager.InitPoolPreload("Effect", (obj as GameObject).transform, 1, 10); ;
+                    TTPoolManager.InitPoolPreload("Effect", (obj as GameObject).transform, 1, 10);
                     o = TTPoolManager.GetObjectFrom("Effect", fileName);
 
                     if (o != null && callback != null)
@@ -45,7 +45,7 @@ public class EffectLoader
             {
                 // The pool is built from the loaded prefab, and callers get a pool instance, never
                 // the prefab itself.
-                TTPoolManager.InitPoolPreload("Effect", (o as GameObject).transform, 1, 10); ;
+                TTPoolManager.InitPoolPreload("Effect", (o as GameObject).transform, 1, 10);
                 o = TTPoolManager.GetObjectFrom("Effect", o.name);
 
                 if (o != null && callback != null)
