@@ -3,7 +3,7 @@ using Xunit;
 
 public class EncrypterTests
 {
-    // Job 32: MD5 of a string and a file, RC2 round trip, TTJsonObject to JSON, file and back.
+    // MD5 of a string and a file, RC2 round trip, TTJsonObject to JSON, file and back.
     [Fact]
     public void Md5Rc2AndJsonObjectRoundTrip()
     {

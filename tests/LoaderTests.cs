@@ -29,7 +29,7 @@ public class LoaderTests
 
     static AssetBundle Cached(string ab) => TTLoadBase.Instance.GetFromCached(ab);
 
-    // Job 9: sync and async loads pull dependencies listed in _assets.bytes first, the cache, Unload/UnloadAB, a bundle not listed.
+    // Sync and async loads pull dependencies listed in _assets.bytes first, the cache, Unload/UnloadAB, a bundle not listed.
     [Fact]
     public void BundlesLoadWithDependenciesCacheAndUnload()
     {
@@ -56,7 +56,7 @@ public class LoaderTests
         Assert.True(Env.Logged("cant find ab: nope"));
     }
 
-    // Job 9: TTLoadMark and AddMark keep a bundle; 30 s after its marked objects are gone it is unloaded, unless AddDontAutoUnload.
+    // TTLoadMark and AddMark keep a bundle; 30 s after its marked objects are gone it is unloaded, unless AddDontAutoUnload.
     [Fact]
     public void MarkedBundlesUnloadAfterTheirObjectsGoUnlessKept()
     {
@@ -82,7 +82,7 @@ public class LoaderTests
         Assert.NotNull(Cached("mid"));
     }
 
-    // Job 10: UI prefabs and clones (RectTransform values kept under the parent), atlas sprites, images, sync and async.
+    // UI prefabs and clones (RectTransform values kept under the parent), atlas sprites, images, sync and async.
     [Fact]
     public void UiPrefabsClonesSpritesAndImages()
     {
@@ -122,7 +122,7 @@ public class LoaderTests
         Assert.Same(day, got);
     }
 
-    // Job 10: a clone of a prefab without RectTransform keeps its local position and scale under the parent (both paths).
+    // A clone of a prefab without RectTransform keeps its local position and scale under the parent (both paths).
     [Fact]
     public void PlainUiCloneKeepsLocalPositionAndScale()
     {
@@ -144,7 +144,7 @@ public class LoaderTests
         }
     }
 
-    // Job 11: configs from config.all and PB files from pb.all, decrypted, BOM dropped, read from Lua.
+    // Configs from config.all and PB files from pb.all, decrypted, BOM dropped, read from Lua.
     [Fact]
     public void ConfigsAndPbFromLua()
     {
@@ -160,7 +160,7 @@ public class LoaderTests
         Assert.Equal("P", L["pp"]);
     }
 
-    // Job 12: characters from char.<name>, returned as loaded (not cloned), sync and async from Lua.
+    // Characters from char.<name>, returned as loaded (not cloned), sync and async from Lua.
     [Fact]
     public void CharactersFromLua()
     {
@@ -171,7 +171,7 @@ public class LoaderTests
         Assert.Same(L["a"], L["b"]);
     }
 
-    // Job 13: LoadMap opens scene "empty", loads map.<name>, then its scene, and calls back with the progress; UnloadMap.
+    // LoadMap opens scene "empty", loads map.<name>, then its scene, and calls back with the progress; UnloadMap.
     [Fact]
     public void MapLoadsThroughEmptySceneAndUnloads()
     {
@@ -189,7 +189,7 @@ public class LoaderTests
         Assert.Null(Cached("map.town"));
     }
 
-    // Job 14: pooled effects hide after the longest non-looping particle or clip plus delay; the next load reuses the instance.
+    // Pooled effects hide after the longest non-looping particle or clip plus delay; the next load reuses the instance.
     [Fact]
     public void PooledEffectsAutoDisableAndAreReused()
     {
@@ -219,7 +219,7 @@ public class LoaderTests
         Assert.False(fx.gameObject.activeSelf);
     }
 
-    // Job 14: an effect whose particles all loop has no length, so it is never hidden.
+    // An effect whose particles all loop has no length, so it is never hidden.
     [Fact]
     public void LoopingEffectStaysShown()
     {
@@ -230,7 +230,7 @@ public class LoaderTests
         Assert.True(fx.gameObject.activeSelf);
     }
 
-    // Job 15: pooled audio (bundle, background music) hides when played out and is reused, also after a scene load; clips
+    // Pooled audio (bundle, background music) hides when played out and is reused, also after a scene load; clips
     // from WAV files; GetAudioClips joins them in their own channels and rate.
     [Fact]
     public void PooledAudioAndClipsFromFiles()
@@ -270,7 +270,7 @@ public class LoaderTests
         Assert.Equal(500, ((Transform)LuaBind.GetAudio("hit")).GetComponent<AudioSource>().clip.samples);
     }
 
-    // Job 16: TTLoadFile's cache and LuaBind's file helpers, from Lua.
+    // TTLoadFile's cache and LuaBind's file helpers, from Lua.
     [Fact]
     public void LocalFilesFromLua()
     {

@@ -1,4 +1,4 @@
-// Lua tests (issue 3): each job starts as the program does, a TTLuaExecute running a file of a lua.all bundle.
+// Lua tests: each starts as the program does, a TTLuaExecute running a file of a lua.all bundle.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -29,7 +29,7 @@ public class LuaTests
 
     public static int Twice(int n) => n * 2;
 
-    // Job 3: the file runs, sees every registered binding, and `require` loads a second file of the bundle.
+    // The file runs, sees every registered binding, and `require` loads a second file of the bundle.
     [Fact]
     public void LuaStartSeesBindingsAndRequires()
     {
@@ -44,7 +44,7 @@ started = h.greet('lua') .. bound .. tostring(LuaAsync.IEAsync({}):isEnd())",
         Assert.Equal("hi lua11false", lua["started"]);
     }
 
-    // Job 4: AddUpdate/AddFixedUpdate get each frame's delta (and self); a LuaAsync chain steps once a frame, ends, or times out.
+    // AddUpdate/AddFixedUpdate get each frame's delta (and self); a LuaAsync chain steps once a frame, ends, or times out.
     [Fact]
     public void UpdatesGetDeltaAndAsyncChainsStepEndAndTimeOut()
     {
@@ -76,7 +76,7 @@ LuaAsync.Start(stuck)");
         Assert.True(Env.Logged("LuaAsync Logic Timeout"));
         Assert.Empty(list);
     }
-    // Job 5: TTLuaMain.BrocastToLua reaches the Lua global BrocastToLua, whose LuaBind.BrocastToCS reaches a Messenger listener.
+    // TTLuaMain.BrocastToLua reaches the Lua global BrocastToLua, whose LuaBind.BrocastToCS reaches a Messenger listener.
     [Fact]
     public void BrocastReachesLuaAndMessenger()
     {
@@ -89,7 +89,7 @@ LuaAsync.Start(stuck)");
         Assert.Equal(1, hits);
     }
 
-    // Job 6: TTUtil from Lua: ToTime, setters and getters, GetValueByName over versionInfoDic, SetLayer on a tree.
+    // TTUtil from Lua: ToTime, setters and getters, GetValueByName over versionInfoDic, SetLayer on a tree.
     [Fact]
     public void TTUtilFromLua()
     {
@@ -111,7 +111,7 @@ util = table.concat({TTUtil.ToTime(3725), TTUtil.ToTime(125.9), TTUtil.userid, T
         Assert.Equal(new[] { 5, 5 }, new[] { root.layer, child.layer });
     }
 
-    // Job 7: LuaTTDebugerBind logs, a Lua console command runs and is removed, WriteBuffer then LoadBuffer gives the same bytes.
+    // LuaTTDebugerBind logs, a Lua console command runs and is removed, WriteBuffer then LoadBuffer gives the same bytes.
     [Fact]
     public void DebugerLogsCommandsAndBuffers()
     {
@@ -134,7 +134,7 @@ end");
         Assert.True(Env.Logged("unknown command: sum 1 1"));
     }
 
-    // Job 8: LuaBind's reflection helpers: AddComponent and CallStaticMethod through FindType, ToString, dropdown options, OpenUrl.
+    // LuaBind's reflection helpers: AddComponent and CallStaticMethod through FindType, ToString, dropdown options, OpenUrl.
     [Fact]
     public void LuaBindReflectionHelpers()
     {
@@ -157,7 +157,7 @@ LuaBind.OpenUrl('http://127.0.0.1:1/page')");
         Assert.True(Env.Logged("Application.OpenURL http://127.0.0.1:1/page"));
     }
 
-    // Jobs 3, 4 error paths: a wrong argument is a Lua error pcall sees; errors in a file or an update callback are logged
+    // Lua start and update error paths: a wrong argument is a Lua error pcall sees; errors in a file or an update callback are logged
     // and frames go on; a missing file is logged.
     [Fact]
     public void LuaErrorsAreRaisedOrLoggedAndFramesGoOn()

@@ -30,7 +30,7 @@ public class OwnPartsTests
         return s;
     }
 
-    // Job 21: connect, requests with and without bytes, answers via BrocastToLua, heartbeats while started (their answers
+    // Connect, requests with and without bytes, answers via BrocastToLua, heartbeats while started (their answers
     // kept from Lua), a server close reaches Lua as NETWORK_DISCONNECT, disconnect, closed port fails.
     [Fact]
     public void LuaNetworkRequestsHeartbeatsAndDisconnects()
@@ -71,7 +71,7 @@ end");
         finally { server.Stop(); }
     }
 
-    // Job 22: a second of recording leaves a 16-bit PCM WAV whose sizes match its samples.
+    // A second of recording leaves a 16-bit PCM WAV whose sizes match its samples.
     [Fact]
     public void LuaMicphoneRecordWritesWav()
     {
@@ -91,7 +91,7 @@ end");
         Assert.InRange(data, 2 * BitConverter.ToInt32(wav, 24) - 400, 2 * BitConverter.ToInt32(wav, 24) + 400);
     }
 
-    // Job 23: a clip goes up to the server stand-in, its answer lands in TTUtil, and it comes back down.
+    // A clip goes up to the server stand-in, its answer lands in TTUtil, and it comes back down.
     [Fact]
     public void LuaHttpHelperUploadsAndDownloadsClip()
     {
@@ -115,7 +115,7 @@ end");
         finally { server.Stop(); }
     }
 
-    // Job 24: CreateAll writes <name>_mini copies at the size asked; DeleteAll removes only those.
+    // CreateAll writes <name>_mini copies at the size asked; DeleteAll removes only those.
     [Fact]
     public void LuaMiniMapCreatesAndDeletesCopies()
     {
@@ -139,7 +139,7 @@ end");
         return t;
     }
 
-    // Job 25: labels show the language asset's text; SetKey, language change + RefreshAllText, missing key, text as key.
+    // Labels show the language asset's text; SetKey, language change + RefreshAllText, missing key, text as key.
     [Fact]
     public void LocalizeShowsLoadedTranslation()
     {
@@ -158,7 +158,7 @@ end");
         Assert.Equal(new[] { "Bye", "Hello", "nokey" }, new[] { a.text, b.text, c.text });
     }
 
-    // Jobs 14, 15: a pool hands out free instances up to its limit and reuses a hidden one.
+    // A pool hands out free instances up to its limit and reuses a hidden one.
     [Fact]
     public void PoolReusesHiddenInstancesUpToLimit()
     {
@@ -175,7 +175,7 @@ end");
         Assert.Null(TTPoolManager.GetObjectFrom("none", "fx"));
     }
 
-    // Job 26: two clicks in a short time are one double click; a held press is one long press, an early release none.
+    // Two clicks in a short time are one double click; a held press is one long press, an early release none.
     [Fact]
     public void ListenerDoubleClickAndLongPressRules()
     {
@@ -196,7 +196,7 @@ end");
         Assert.Equal(1, longs);
     }
 
-    // Job 21: frames coalesced in one write or split across writes arrive whole, in order; a server close reports a disconnect.
+    // Frames coalesced in one write or split across writes arrive whole, in order; a server close reports a disconnect.
     [Fact]
     public void NetworkManagerReassemblesFramesAndReportsClose()
     {
@@ -225,7 +225,7 @@ end");
         Assert.True(closed && !net.isConnect);
     }
 
-    // Job 1: the bundle CRC check rests on the standard CRC-32.
+    // The bundle CRC check rests on the standard CRC-32.
     [Fact]
     public void Crc32KnownValue()
     {

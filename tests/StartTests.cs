@@ -7,7 +7,7 @@ using System.Text;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1 and 2 through the Player's own scene setup.
+// Start, upgrade and error report through the Player's own scene setup.
 public class StartTests : IDisposable
 {
     Server server;
@@ -46,7 +46,7 @@ public class StartTests : IDisposable
         File.WriteAllText(folder + "/version_test.json", new TTAssetVersion { app = app, asset = asset, url = url, appurl = url + "/app" }.ToJson());
     }
 
-    // Job 1: the shipped data/ starts: first release into AssetBundles, scene "start", main.lua logs.
+    // The shipped data/ starts: first release into AssetBundles, scene "start", main.lua logs.
     [Fact]
     public void FirstRunReleasesAssetsAndRunsMainLua()
     {
@@ -58,7 +58,7 @@ public class StartTests : IDisposable
         Assert.True(File.Exists(bundles + "/version.bytes"));
     }
 
-    // Job 1: a higher asset version on the server: the changed bundle is downloaded, checked and started.
+    // A higher asset version on the server: the changed bundle is downloaded, checked and started.
     [Fact]
     public void UpdateDownloadsChangedBundleThenStarts()
     {
@@ -79,7 +79,7 @@ public class StartTests : IDisposable
         Assert.Equal(2, TTUtil.currentVersion);
     }
 
-    // Job 1 errors: server down or a bundle failing its CRC retries three times then shows tip_timeout; a higher app
+    // Upgrade errors: server down or a bundle failing its CRC retries three times then shows tip_timeout; a higher app
     // version shows tip_upgradeApp (app version of three parts, comma locale); the tips' buttons download, refuse,
     // reconnect (with the server back, the update runs) and quit.
     [Fact]
@@ -138,7 +138,7 @@ public class StartTests : IDisposable
         Assert.True(Env.Until(() => Env.Logged("started"), 5));
     }
 
-    // Job 2: TestExceptionHandler's button throws; ExceptionHandler posts it; an ignored message sends nothing; on iOS
+    // TestExceptionHandler's button throws; ExceptionHandler posts it; an ignored message sends nothing; on iOS
     // the crash reporter starts with the iOS app id.
     [Fact]
     public void ErrorReportIsPostedUnlessIgnored()

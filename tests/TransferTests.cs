@@ -1,4 +1,4 @@
-// Transfer tests (issue 6, jobs 17-20): downloads, unpack and pack, upload and TTHttp, against the server stand-in on free ports.
+// Transfer tests: downloads, unpack and pack, upload and TTHttp, against the server stand-in on free ports.
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -41,7 +41,7 @@ public class TransferTests
 
     static string Text(string path) => File.ReadAllText(path);
 
-    // Job 17: DownloadSync and Download (progress through Loom) from file:// and the server; MultiDownload's progress and final call; StopBookDownLoad.
+    // DownloadSync and Download (progress through Loom) from file:// and the server; MultiDownload's progress and final call; StopBookDownLoad.
     [Fact]
     public void DownloadsFromFileAndServerAndMultiDownloadFinishesOrStops()
     {
@@ -75,7 +75,7 @@ LuaBind.MultiDownload({{U..'/a.bin', U..'/b.bin'}}, {{R..'/m1', R..'/m2'}}, 2, f
         silent.Stop();
     }
 
-    // Job 17: a failed download gives false and reports (0,0,false); MultiDownload retries a 404 until the file is there, and a missing folder until it is made.
+    // A failed download gives false and reports (0,0,false); MultiDownload retries a 404 until the file is there, and a missing folder until it is made.
     [Fact]
     public void FailedDownloadsReportFalseAndMultiDownloadRetries404()
     {
@@ -97,7 +97,7 @@ LuaBind.MultiDownload({{U..'/late.bin'}}, {{R..'/m'}}, 1, function(c, t, k, m, d
         Assert.Equal("late", Text(Env.Root + "/m"));
     }
 
-    // Job 18: UnpackZip unzips <dir>/78.zip into <dir> with progress; PackFolder/PackFiles write count (.meta files left out), then size, name length, name, bytes.
+    // UnpackZip unzips <dir>/78.zip into <dir> with progress; PackFolder/PackFiles write count (.meta files left out), then size, name length, name, bytes.
     [Fact]
     public void UnpackZipBesideItAndPackFolderAndFiles()
     {
@@ -136,7 +136,7 @@ LuaBind.MultiDownload({{U..'/late.bin'}}, {{R..'/m'}}, 1, function(c, t, k, m, d
         }
     }
 
-    // Job 19: UploadFiles posts uid, bookid, chapter, ext and every file to the server stand-in, which keeps each; progress reaches Lua.
+    // UploadFiles posts uid, bookid, chapter, ext and every file to the server stand-in, which keeps each; progress reaches Lua.
     [Fact]
     public void UploadFilesPostsFieldsAndEveryFile()
     {
@@ -150,7 +150,7 @@ LuaBind.MultiDownload({{U..'/late.bin'}}, {{R..'/m'}}, 1, function(c, t, k, m, d
             Assert.Equal(kv, kv.Split('=')[0] + "=" + Text(server.folder + "/" + kv.Split('=')[0]));
     }
 
-    // Job 20: TTHttp.HttpGet/HttpPost and YieldGet/YieldPost/YieldGetByte against the server stand-in; an unreachable URL gives null.
+    // TTHttp.HttpGet/HttpPost and YieldGet/YieldPost/YieldGetByte against the server stand-in; an unreachable URL gives null.
     [Fact]
     public void HttpGetPostAndYieldCallsAndUnreachableGivesNull()
     {

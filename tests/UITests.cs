@@ -1,4 +1,4 @@
-// UI tests (issue 7): the UI components and Lua UI helpers on the engine stand-in; pointer events are delivered by calling the handlers.
+// UI tests: the UI components and Lua UI helpers on the engine stand-in; pointer events are delivered by calling the handlers.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -45,7 +45,7 @@ public class UITests
         s.OnEndDrag(e);
     }
 
-    // Job 26: every Add* reaches its Lua function through TTEventListener, TTEventBeginDrag or TTEventDown; a second Add
+    // Every Add* reaches its Lua function through TTEventListener, TTEventBeginDrag or TTEventDown; a second Add
     // replaces the first, the Stand ones keep the listener's; a C# delegate gets the event data.
     [Fact]
     public void LuaEventHandlersReachLua()
@@ -80,7 +80,7 @@ end", "go", go);
         Assert.Same(e, got);
     }
 
-    // Job 27: each Do* reaches its end value over frames and calls fn; the param pairs apply ease, delay, loops, relative and
+    // Each Do* reaches its end value over frames and calls fn; the param pairs apply ease, delay, loops, relative and
     // auto-kill, an odd count logs; StopNormal with and without complete; StopAllTween stops an endless rotation.
     [Fact]
     public void LuaTweensReachEndValuesAndApplyParams()
@@ -168,7 +168,7 @@ LuaBind.GridStart(grid, true)", items.SelectMany(i => new object[] { i.name, i }
         return forward + "/ " + G("shown");
     }
 
-    // Job 28: scrolling down recycles the first item to the next data index, scrolling back to the previous one, neither past
+    // Scrolling down recycles the first item to the next data index, scrolling back to the previous one, neither past
     // the data's ends; GridChangeData, GridRefreshAll, GridResetFromFirst and GridResetFromLast.
     [Fact]
     public void GridRecyclesItemsWhileScrolling()
@@ -195,7 +195,7 @@ LuaBind.GridStart(grid, true)", items.SelectMany(i => new object[] { i.name, i }
         Assert.Equal(0f, grid.GetComponentInParent<ScrollRect>().normalizedPosition.y, 3);
     }
 
-    // Job 28: the horizontal layout recycles the same way along x.
+    // The horizontal layout recycles the same way along x.
     [Fact]
     public void GridRecyclesHorizontally()
     {
@@ -203,7 +203,7 @@ LuaBind.GridStart(grid, true)", items.SelectMany(i => new object[] { i.name, i }
         Assert.Equal(0f, items[0].localPosition.x);
     }
 
-    // Job 29: with spaced pages, a drag past offset eases one page on or back and turns its toggle on; a short drag snaps back;
+    // With spaced pages, a drag past offset eases one page on or back and turns its toggle on; a short drag snaps back;
     // SetSelect; Reset.
     [Fact]
     public void ScrollCenterPagesAndTurnsToggleOn()
@@ -240,7 +240,7 @@ LuaBind.GridStart(grid, true)", items.SelectMany(i => new object[] { i.name, i }
         Assert.Equal(0f, content.anchoredPosition.x);
     }
 
-    // Job 29: a wrong toggle index, a toggle object without Toggle and a content without grid are logged.
+    // A wrong toggle index, a toggle object without Toggle and a content without grid are logged.
     [Fact]
     public void ScrollCenterLogsBadSetup()
     {
@@ -256,7 +256,7 @@ LuaBind.GridStart(grid, true)", items.SelectMany(i => new object[] { i.name, i }
         Assert.True(Env.Logged("this is no grid on content"));
     }
 
-    // Job 30: link tags are stripped, a press and release on a link's box call Lua with its name, a TTUtil sentence is
+    // Link tags are stripped, a press and release on a link's box call Lua with its name, a TTUtil sentence is
     // found, and the mouse leaving a link calls onPointerExitWord.
     [Fact]
     public void TextLinkCallsLuaForLinksAndSentences()
@@ -293,7 +293,7 @@ link:GetSentenceText(TTUtil.currentSentenceText)", "link", link);
         Assert.Equal("down:door up:door exit", G("ev"));
     }
 
-    // Job 31: ChangeSorting.SetOrder, TTRaycastInput selects on a left press only, TTUpdatePos follows its target,
+    // ChangeSorting.SetOrder, TTRaycastInput selects on a left press only, TTUpdatePos follows its target,
     // Loom runs actions on the main thread now, after a delay and back from RunAsync's worker, Test opens its URL.
     [Fact]
     public void SortingRaycastFollowLoomAndTestWork()
@@ -347,7 +347,7 @@ link:GetSentenceText(TTUtil.currentSentenceText)", "link", link);
         Assert.True(Env.Logged("Application.OpenURL https://books.example/bookplay"));
     }
 
-    // Job 33: on Android Escape shows the toast, a second press within quitTime exits, a press after it toasts again, and
+    // On Android Escape shows the toast, a second press within quitTime exits, a press after it toasts again, and
     // without quitNeedTwo one press exits; from Lua the CallStatic* helpers reach the helper class, the Call* helpers the
     // current activity without a scene and the scene's class with one;
     // OnRespUnity3dHelper reaches Lua's BrocastToLua.
