@@ -252,8 +252,8 @@ public class TTLoadBase : TTSingleton<TTLoadBase> {
 
         private IEnumerator Load() {
             while (true) {
-                string dd;
-                if (Instance.loadDic.TryGetValue(abName, out dd)) {
+                string loading;
+                if (Instance.loadDic.TryGetValue(abName, out loading)) {
                     yield return null;
                     continue;
                 }
