@@ -53,11 +53,11 @@ public class UILoader
                 // UI objects restore anchoredPosition3D and sizeDelta instead, since these define
                 // RectTransform placement.
                 Vector3 pos = rt.anchoredPosition3D;
-                Vector2 rtt = rt.sizeDelta;
+                Vector2 size = rt.sizeDelta;
                 Vector3 scale = rt.transform.localScale;
                 go.transform.SetParent(parent);
                 rt.anchoredPosition3D = pos;
-                rt.sizeDelta = rtt;
+                rt.sizeDelta = size;
                 rt.transform.localScale = scale;
             }
             if (callback != null)
@@ -109,11 +109,11 @@ public class UILoader
         else
         {
             Vector3 pos = rt.anchoredPosition3D;
-            Vector2 rtt = rt.sizeDelta;
+            Vector2 size = rt.sizeDelta;
             Vector3 scale = rt.transform.localScale;
             go.transform.SetParent(parent);
             rt.anchoredPosition3D = pos;
-            rt.sizeDelta = rtt;
+            rt.sizeDelta = size;
             rt.transform.localScale = scale;
         }
         
