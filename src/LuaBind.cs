@@ -521,7 +521,7 @@ public class LuaBind  {
     public static void UnpackZip(string path, LuaFunction fn)
     {
         TTSingleton<Loom>.Instance.Use();
-        TTPack.ProgressDelegate de = new TTPack.ProgressDelegate((_totalCount, _curCount, _totalSize, _curSize) =>
+        TTPack.ProgressDelegate progress = new TTPack.ProgressDelegate((_totalCount, _curCount, _totalSize, _curSize) =>
         {
             Loom.In(() =>
             {
@@ -539,12 +539,12 @@ public class LuaBind  {
         {
             Directory.CreateDirectory(outpath);
         }
-        TTPack.ThreadUnPack back = new TTPack.ThreadUnPack(outpath, target, de);
+        TTPack.ThreadUnPack unpack = new TTPack.ThreadUnPack(outpath, target, progress);
 
         Thread thread = new Thread(TTPack.UnPackThread);
         // A background thread, so unfinished unpacking is cut off when the app quits.
         thread.IsBackground = true;
-        thread.Start(back);
+        thread.Start(unpack);
     }
 
     public static LuaTable GetFileList(string path, string pattern, bool allDir = false)
@@ -713,23 +713,23 @@ public class LuaBind  {
     public static void CombineMp3()
     {
         //创建目标文件流
-        FileStream fsTartget = new FileStream(@"C:\C.mp3", FileMode.Create);
+        FileStream fsTarget = new FileStream(@"C:\C.mp3", FileMode.Create);
         // Plain byte concatenation: the second file's bytes follow the first's with no header
         // handling.
-        BinaryWriter BWTartget = new BinaryWriter(fsTartget);
+        BinaryWriter BWTarget = new BinaryWriter(fsTarget);
         //创建文件流1
         FileStream fs1 = new FileStream(@"C:\A.MP3", FileMode.Open);
         BinaryReader BR1 = new BinaryReader(fs1);
         //合并文件1到目标文件流
-        BWTartget.Write(BR1.ReadBytes((int)fs1.Length));
+        BWTarget.Write(BR1.ReadBytes((int)fs1.Length));
         BR1.Close(); fs1.Close();
         //创建文件流2
         FileStream fs2 = new FileStream(@"C:\B.MP3", FileMode.Open);
         BinaryReader BR2 = new BinaryReader(fs2);
         //合并文件2到目标文件流
-        BWTartget.Write(BR2.ReadBytes((int)fs2.Length));   
+        BWTarget.Write(BR2.ReadBytes((int)fs2.Length));   
         BR2.Close(); fs2.Close();
-        BWTartget.Close(); fsTartget.Close();
+        BWTarget.Close(); fsTarget.Close();
     }
 
     public static void OpenUrl(string url)
