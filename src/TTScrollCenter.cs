@@ -51,29 +51,29 @@ public class TTScrollCenter : ScrollRect {
         childCount = (int)((nodeSize + spacing + 1) / (gridSize + spacing));
         var len = vertical ? prevPos - curPos : curPos - prevPos;
         // The page that was current when the drag began, rounded from the start position.
-        int mod = Mathf.RoundToInt(Mathf.Abs(prevPos) / (gridSize + spacing));
+        int startPage = Mathf.RoundToInt(Mathf.Abs(prevPos) / (gridSize + spacing));
         prevIndex = curIndex;
         // A drag longer than offset moves one page, clamped at the first and last pages; a shorter
         // drag snaps back to the same page.
-        if (len > offset && mod > 0)
+        if (len > offset && startPage > 0)
         {
-            curIndex = mod - 1;
-            SetTargetPos(mod - 1, -1);
+            curIndex = startPage - 1;
+            SetTargetPos(startPage - 1, -1);
         }
         else if (len >= 0 && len <= offset)
         {
-            curIndex = mod;
-            SetTargetPos(mod, 0);
+            curIndex = startPage;
+            SetTargetPos(startPage, 0);
         }
-        else if (len < (-1.0f) * offset && mod < childCount - 1)
+        else if (len < (-1.0f) * offset && startPage < childCount - 1)
         {
-            curIndex = mod + 1;
-            SetTargetPos(mod + 1, 1);
+            curIndex = startPage + 1;
+            SetTargetPos(startPage + 1, 1);
         }
         else if (len >= (-1.0f) * offset && len < 0)
         {
-            curIndex = mod;
-            SetTargetPos(mod, 0);
+            curIndex = startPage;
+            SetTargetPos(startPage, 0);
         }
 
         isDrag = false;
