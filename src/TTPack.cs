@@ -72,7 +72,7 @@ public class TTPack
     /// <param name="progress"></param>
     public static void UnPack(string inPath, string outPath, ProgressDelegate progress)
     {
-        IE_UnPack(inPath, outPath, progress);
+        UnPackZip(inPath, outPath, progress);
     }
 
     /// <summary>
@@ -83,14 +83,14 @@ public class TTPack
     /// <param name="progress"></param>
     public static void UnPack(byte[] bytes, string outPath, ProgressDelegate progress)
     {
-        IE_UnPack(string.Empty, outPath, progress, bytes);
+        UnPackZip(string.Empty, outPath, progress, bytes);
     }
    
 
     public static void UnPackThread(object o)
     {
         ThreadUnPack param = o as ThreadUnPack;
-        IE_UnPack(string.Empty, param.outPath, param.process, param.bytes);
+        UnPackZip(string.Empty, param.outPath, param.process, param.bytes);
     }
 
     #endregion
@@ -144,7 +144,7 @@ public class TTPack
         fileStream.Flush();
         fileStream.Close();
     }
-    private static void IE_UnPack(string inPath, string outPath, ProgressDelegate progress, byte[] bytes = null)
+    private static void UnPackZip(string inPath, string outPath, ProgressDelegate progress, byte[] bytes = null)
     {
         Debug.Log(outPath);
         int index = outPath.LastIndexOf('/');
