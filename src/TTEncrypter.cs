@@ -100,7 +100,7 @@ public class TTEncrypter
     public static string DecryptRC2(string Source)
     {
 
-        string DecrypedStr;
+        string DecryptedStr;
         try
         {
             byte[] data = Convert.FromBase64String(Source);
@@ -113,12 +113,12 @@ public class TTEncrypter
             rc2.Key = key;
             System.IO.Stream dataStream = new MemoryStream(data, 0, data.Length);
             ICryptoTransform cryptodecryptor = rc2.CreateDecryptor();
-            DecrypedStr = new StreamReader(new CryptoStream(dataStream, cryptodecryptor, CryptoStreamMode.Read), Encoding.UTF8).ReadToEnd();
+            DecryptedStr = new StreamReader(new CryptoStream(dataStream, cryptodecryptor, CryptoStreamMode.Read), Encoding.UTF8).ReadToEnd();
         }
         catch (System.Exception)
         {
-            DecrypedStr = null;
+            DecryptedStr = null;
         }
-        return DecrypedStr;
+        return DecryptedStr;
     }
 }
