@@ -9,22 +9,22 @@ namespace DG.Tweening
     {
         public static Tweener DOScale(this Transform t, Vector3 endValue, float duration)
         {
-            return V3(t, () => t.localScale, v => t.localScale = v, endValue, duration);
+            return Vector3Tween(t, () => t.localScale, v => t.localScale = v, endValue, duration);
         }
 
         public static Tweener DOMove(this Transform t, Vector3 endValue, float duration)
         {
-            return V3(t, () => t.position, v => t.position = v, endValue, duration);
+            return Vector3Tween(t, () => t.position, v => t.position = v, endValue, duration);
         }
 
         public static Tweener DOLocalMove(this Transform t, Vector3 endValue, float duration)
         {
-            return V3(t, () => t.localPosition, v => t.localPosition = v, endValue, duration);
+            return Vector3Tween(t, () => t.localPosition, v => t.localPosition = v, endValue, duration);
         }
 
         public static Tweener DOAnchorPos3D(this RectTransform t, Vector3 endValue, float duration)
         {
-            return V3(t, () => t.anchoredPosition3D, v => t.anchoredPosition3D = v, endValue, duration);
+            return Vector3Tween(t, () => t.anchoredPosition3D, v => t.anchoredPosition3D = v, endValue, duration);
         }
 
         /// <summary>Fast takes the short way to the end angles (the whole change when relative), FastBeyond360
@@ -35,7 +35,7 @@ namespace DG.Tweening
             {
                 Vector3 s = t.eulerAngles, c = endValue;
                 Quaternion sr = t.rotation;
-                if (mode == RotateMode.Fast && !rel) c = new Vector3(Short(c.x - s.x), Short(c.y - s.y), Short(c.z - s.z));
+                if (mode == RotateMode.Fast && !rel) c = new Vector3(ShortestAngle(c.x - s.x), ShortestAngle(c.y - s.y), ShortestAngle(c.z - s.z));
                 else if (mode == RotateMode.FastBeyond360 && !rel) c = endValue - s;
                 return p =>
                 {
@@ -47,12 +47,12 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this Graphic g, float endValue, float duration)
         {
-            return F(g, () => g.color.a, a => { var c = g.color; c.a = a; g.color = c; }, endValue, duration);
+            return FloatTween(g, () => g.color.a, a => { var c = g.color; c.a = a; g.color = c; }, endValue, duration);
         }
 
         public static Tweener DOFade(this CanvasGroup g, float endValue, float duration)
         {
-            return F(g, () => g.alpha, a => g.alpha = a, endValue, duration);
+            return FloatTween(g, () => g.alpha, a => g.alpha = a, endValue, duration);
         }
 
         public static Tweener DOColor(this Graphic g, Color endValue, float duration)
@@ -62,12 +62,12 @@ namespace DG.Tweening
 
         public static Tweener DOValue(this Slider s, float endValue, float duration)
         {
-            return F(s, () => s.value, v => s.value = v, endValue, duration);
+            return FloatTween(s, () => s.value, v => s.value = v, endValue, duration);
         }
 
         public static Tweener DOFillAmount(this Image i, float endValue, float duration)
         {
-            return F(i, () => i.fillAmount, v => i.fillAmount = v, endValue, duration);
+            return FloatTween(i, () => i.fillAmount, v => i.fillAmount = v, endValue, duration);
         }
 
         /// <summary>Kills the tweens whose target is this component; with complete they first jump to their end.</summary>
@@ -76,17 +76,17 @@ namespace DG.Tweening
             return DOTween.Kill(target, complete);
         }
 
-        static Tweener V3(object target, Func<Vector3> get, Action<Vector3> set, Vector3 end, float duration)
+        static Tweener Vector3Tween(object target, Func<Vector3> get, Action<Vector3> set, Vector3 end, float duration)
         {
             return new Tweener(target, duration, rel => { var s = get(); var c = rel ? end : end - s; return p => set(s + c * p); });
         }
 
-        static Tweener F(object target, Func<float> get, Action<float> set, float end, float duration)
+        static Tweener FloatTween(object target, Func<float> get, Action<float> set, float end, float duration)
         {
             return new Tweener(target, duration, rel => { var s = get(); var c = rel ? end : end - s; return p => set(s + c * p); });
         }
 
-        static float Short(float d)
+        static float ShortestAngle(float d)
         {
             d %= 360;
             return d > 180 ? d - 360 : d < -180 ? d + 360 : d;
