@@ -19,14 +19,14 @@ namespace PathologicalGames
         /// <summary>An inactive instance of the named prefab, or a new one under the limit, activated; else null.</summary>
         public Transform Spawn(string prefabName)
         {
-            PrefabPool pp;
-            if (!prefabPools.TryGetValue(prefabName, out pp)) return null;
-            pp.instances.RemoveAll(t => t == null);
-            Transform inst = pp.instances.Find(t => !t.gameObject.activeSelf);
+            PrefabPool pool;
+            if (!prefabPools.TryGetValue(prefabName, out pool)) return null;
+            pool.instances.RemoveAll(t => t == null);
+            Transform inst = pool.instances.Find(t => !t.gameObject.activeSelf);
             if (inst == null)
             {
-                if (pp.limitInstances && pp.instances.Count >= pp.limitAmount) return null;
-                inst = pp.NewInstance(transform);
+                if (pool.limitInstances && pool.instances.Count >= pool.limitAmount) return null;
+                inst = pool.NewInstance(transform);
             }
             PoolManagerUtils.SetActive(inst.gameObject, true);
             return inst;
