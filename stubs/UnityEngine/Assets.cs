@@ -136,13 +136,13 @@ namespace UnityEngine
             try
             {
                 using (var zip = new ZipFile(new MemoryStream(data)))
-                    foreach (ZipEntry e in zip)
-                        if (e.IsFile)
-                            using (var s = zip.GetInputStream(e))
+                    foreach (ZipEntry entry in zip)
+                        if (entry.IsFile)
+                            using (var s = zip.GetInputStream(entry))
                             {
                                 var ms = new MemoryStream();
                                 s.CopyTo(ms);
-                                bundle.entries[Path.GetFileName(e.Name)] = ms.ToArray();
+                                bundle.entries[Path.GetFileName(entry.Name)] = ms.ToArray();
                             }
             }
             catch (Exception e)

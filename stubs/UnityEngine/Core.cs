@@ -152,25 +152,25 @@ namespace UnityEngine
     {
         [NonSerialized] internal Transform parentT;
         [NonSerialized] internal List<Transform> children = new List<Transform>();
-        Vector3 lp;
-        Quaternion lr = Quaternion.identity;
-        Vector3 ls = Vector3.one;
+        Vector3 m_LocalPosition;
+        Quaternion m_LocalRotation = Quaternion.identity;
+        Vector3 m_LocalScale = Vector3.one;
         internal Transform() { }
-        public Vector3 localPosition { get => lp; set => lp = value; }
-        public Vector3 localScale { get => ls; set => ls = value; }
-        public Vector3 position { get => parentT == null ? lp : parentT.TransformPoint(lp); set => lp = parentT == null ? value : parentT.InverseTransformPoint(value); }
-        public Quaternion rotation { get => parentT == null ? lr : parentT.rotation * lr; set => lr = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
+        public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
+        public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
+        public Vector3 position { get => parentT == null ? m_LocalPosition : parentT.TransformPoint(m_LocalPosition); set => m_LocalPosition = parentT == null ? value : parentT.InverseTransformPoint(value); }
+        public Quaternion rotation { get => parentT == null ? m_LocalRotation : parentT.rotation * m_LocalRotation; set => m_LocalRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 lossyScale => parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls);
+        public Vector3 lossyScale => parentT == null ? m_LocalScale : Vector3.Scale(parentT.lossyScale, m_LocalScale);
         public Vector3 TransformPoint(Vector3 p)
         {
-            Vector3 v = lp + lr * Vector3.Scale(ls, p);
+            Vector3 v = m_LocalPosition + m_LocalRotation * Vector3.Scale(m_LocalScale, p);
             return parentT == null ? v : parentT.TransformPoint(v);
         }
         public Vector3 InverseTransformPoint(Vector3 p)
         {
-            Vector3 v = Quaternion.Inverse(lr) * ((parentT == null ? p : parentT.InverseTransformPoint(p)) - lp);
-            return new Vector3(Div(v.x, ls.x), Div(v.y, ls.y), Div(v.z, ls.z));
+            Vector3 v = Quaternion.Inverse(m_LocalRotation) * ((parentT == null ? p : parentT.InverseTransformPoint(p)) - m_LocalPosition);
+            return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
         }
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
         public Transform parent { get => parentT; set => SetParent(value); }
@@ -191,11 +191,11 @@ namespace UnityEngine
                 position = wp;
                 rotation = wr;
                 Vector3 ps = p == null ? Vector3.one : p.lossyScale;
-                ls = new Vector3(Div(sc.x, ps.x), Div(sc.y, ps.y), Div(sc.z, ps.z));
+                m_LocalScale = new Vector3(Div(sc.x, ps.x), Div(sc.y, ps.y), Div(sc.z, ps.z));
             }
             if (was != go.activeInHierarchy) EngineLoop.Activation(go, !was);
         }
-        internal void CopyTo(Transform t) { t.lp = lp; t.lr = lr; t.ls = ls; }
+        internal void CopyTo(Transform t) { t.m_LocalPosition = m_LocalPosition; t.m_LocalRotation = m_LocalRotation; t.m_LocalScale = m_LocalScale; }
     }
 
     public sealed class RectTransform : Transform
