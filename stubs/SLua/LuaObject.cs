@@ -235,7 +235,7 @@ namespace SLua
                     {
                         int n = (int)L.RawLen(idx);
                         Type e = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
-                        IList list = t.IsArray ? (IList)Array.CreateInstance(e, n) : (IList)Activator.CreateInstance(t);
+                        IList list = t.IsArray ? Array.CreateInstance(e, n) : (IList)Activator.CreateInstance(t);
                         for (int i = 0; i < n; i++)
                         {
                             L.RawGetInteger(idx, i + 1);
